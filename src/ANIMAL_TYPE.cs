@@ -1,0 +1,8 @@
+/// <summary>
+/// Stored as a byte.
+/// </summary>
+public enum ANIMAL_TYPE : byte
+{
+	ANIMAL,
+	BEAST,
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Empty class.
+/// </summary>
+class ci {
+}
