@@ -1,0 +1,71 @@
+// Stand-in of the Unity engine, written for this project's calls: WWW (a real HTTP GET on a background task).
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW
+	{
+		static HttpClient client;
+
+		volatile bool done;
+
+		// Honours the http_proxy variable (the time server stand-in is reached that way).
+		static HttpClient Client
+		{
+			get
+			{
+				if (client == null)
+				{
+					string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+					HttpClientHandler handler = new HttpClientHandler();
+					handler.UseProxy = true;
+					if (!string.IsNullOrEmpty(proxy))
+						handler.Proxy = new WebProxy(proxy, true);
+					client = new HttpClient(handler);
+					client.Timeout = TimeSpan.FromSeconds(30);
+				}
+				return client;
+			}
+		}
+
+		public WWW(string url)
+		{
+			this.url = url;
+			HttpClient c = Client;
+			Task.Run(async () =>
+			{
+				try
+				{
+					using (HttpResponseMessage res = await c.GetAsync(url))
+					{
+						bytes = await res.Content.ReadAsByteArrayAsync();
+						if (!res.IsSuccessStatusCode)
+							error = (int)res.StatusCode + " " + res.ReasonPhrase;
+					}
+				}
+				catch (Exception e)
+				{
+					error = e.Message;
+				}
+				done = true;
+			});
+		}
+
+		public string url { get; private set; }
+		public bool isDone { get { return done; } }
+		public string error { get; private set; }
+		public byte[] bytes { get; private set; }
+		public string text { get { return bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
+
+		// A PNG gives its size (pixels stay blank); anything else gives the 8x8 texture Unity shows for a bad image.
+		public void LoadImageIntoTexture(Texture2D texture)
+		{
+			if (!texture.LoadImage(bytes))
+				texture.Resize(8, 8);
+		}
+	}
+}
