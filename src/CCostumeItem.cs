@@ -35,7 +35,7 @@ public class CCostumeItem : MonoBehaviour
 			// The name key has the form "costume_<parts as number>_<id>".
 			label_name.text = Localization.Get(CSingleton<DRADAFEN_StringBuilder>.Instance.Append(true, "costume_", ((int)costumeInfo.parts).ToString(), "_", costumeInfo.id));
 
-			if (costumeInfo.skill_type != SKILL_TYPE_INDEX.NONE)
+			if (costumeInfo.skill_type != COSTUME_SKILL_TYPE.NONE)
 			{
 				// 이름의 위치 수정
 				label_name.transform.localPosition = new Vector3(label_name.transform.localPosition.x, label_name.height * 0.5f, 0);

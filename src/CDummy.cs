@@ -26,12 +26,12 @@ public class CDummy : MonoBehaviour
 		now_scaling = false;
 	}
 
-	private void on_swipe( float direction )
+	private void on_swipe( Vector2 direction )
 	{
-		transform.position += new Vector3( 0, direction * 2, 0);
+		transform.position += new Vector3( 0, direction.y * 2, 0);
 	}
 
-	private void on_touch_ended(float direction )
+	private void on_touch_ended(Vector2 direction )
 	{
 		// Ignores touches while a scale-up is running so two coroutines never fight over the
 		// scale.

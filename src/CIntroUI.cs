@@ -6,6 +6,7 @@ public class CIntroUI : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		StartCoroutine(load_game());
 	}
 
 	/// <summary>

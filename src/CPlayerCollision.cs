@@ -63,7 +63,7 @@ public class CPlayerCollision : MonoBehaviour
             // for test
             if (CSingletonMonobehaviour<CGameManager>.Instance.test_auto_move)
             {
-                if (other.gameObject.GetComponent<CBlock>().next_block.coords == COORDS_TYPE.LEFT)
+                if (other.gameObject.GetComponent<CBlock>().next_block.coords == BLOCK_COORD.Z)
                 {
                     scroll_object.force_change_direction(1);
                     movement.plus_turn_count();
@@ -80,7 +80,7 @@ public class CPlayerCollision : MonoBehaviour
         // needed to reach the next block. This gives the player time to turn.
         if (CSingletonMonobehaviour<CGameManager>.Instance.bTutorialMode && other.tag.CompareTo(TAG_CUBE) == 0)
         {
-            if (other.gameObject.GetComponent<CBlock>().next_block.coords == COORDS_TYPE.LEFT)
+            if (other.gameObject.GetComponent<CBlock>().next_block.coords == BLOCK_COORD.Z)
             {
                 if (scroll_object.get_direction() == -1)
                     movement.PauseMovementTutorial();

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ExitGames.Client.Photon;
 
 public struct ReceiveReward
 {

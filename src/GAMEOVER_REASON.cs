@@ -1,0 +1,4 @@
+public enum GAMEOVER_REASON
+{
+	PLAYER_FALL_DOWN,
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// Stored as an int in CUser.language; the order of the language list in CLanguageButton.2.cs.
+/// </summary>
+public enum GAME_LANGUAGE
+{
+	EN,
+	KR,
+	FR,
+	DE,
+	IT,
+	ES,
+	PT,
+	JA,
+	ZH_CN,
+	ZH_TW,
+	RU,
+	IN,
+	AR,
+}
