@@ -22,8 +22,8 @@ namespace UnityEngine
 			{
 				if (persistent == null)
 				{
-					string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-					SetPersistent(Path.Combine(home.Length > 0 ? home : Path.GetTempPath(), "goat-runner-standin"));
+					string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+					SetPersistent(Path.Combine(home.Length > 0 ? home : Path.GetTempPath(), ".local/share/goat-runner-standin"));
 				}
 				return persistent;
 			}

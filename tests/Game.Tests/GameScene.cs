@@ -30,7 +30,9 @@ public static class GameScene
 		foreach (Type type in static_types())
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (field.IsLiteral || field.FieldType.IsValueType || field.FieldType == typeof(string)) continue;
+				// Scene objects are left: a destroyed one counts as null, and a thread may still hold it.
+				if (field.IsLiteral || field.FieldType.IsValueType || field.FieldType == typeof(string)
+					|| typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)) continue;
 				object value = field.GetValue(null);
 				if (value is IDictionary) ((IDictionary)value).Clear();
 				else if (value is IList && !(value is Array)) ((IList)value).Clear();
@@ -65,7 +67,20 @@ public static class GameScene
 		Reset(keep_folder);
 		Engine.LoadScene("main");
 		Run(seconds);
+		RunUntilLoaded();
 		return CGameManager.Instance;
+	}
+
+	// The time request ends in real time (an answer or a refused connection), so frames are paced
+	// until the loading screen has closed, 5 s at most.
+	public static void RunUntilLoaded()
+	{
+		for (int i = 0; i < 500 && Visible(UISTATE.LOADING); ++i)
+		{
+			Thread.Sleep(10);
+			Run(DT);
+		}
+		Run(0.1f);
 	}
 
 	public static void Run(float seconds)

@@ -10,6 +10,7 @@ public class StartTests
 		GameScene.Reset();
 		Engine.LoadScene("intro");
 		GameScene.Run(3f);
+		GameScene.RunUntilLoaded();
 
 		Assert.NotNull(GameObject.Find("GameManager"));
 		Assert.True(GameObject.Find("BlockGenerator").transform.childCount > 30);
