@@ -318,15 +318,15 @@ public class CGameReferences : CSingleton<CGameReferences>
 				switch (item_info.skill_type)
 				{
 				case COSTUME_SKILL_TYPE.ADD_SCORE:
-					cGameManager.BonusScore += item_info.skill_value * 0.01f;
+					cGameManager.BonusScore += item_info.skill_value * 0.01;
 					break;
 
 				case COSTUME_SKILL_TYPE.ADD_MATERIALS:
-					cGameManager.BonusMaterial += item_info.skill_value * 0.01f;
+					cGameManager.BonusMaterial += item_info.skill_value * 0.01;
 					break;
 
 				case COSTUME_SKILL_TYPE.ADD_MAGNET_TIME:
-					cGameManager.BonusMagnetTime += item_info.skill_value * 0.01f;
+					cGameManager.BonusMagnetTime += item_info.skill_value * 0.01;
 					break;
 				}
 			}
