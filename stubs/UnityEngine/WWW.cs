@@ -10,17 +10,19 @@ namespace UnityEngine
 	public class WWW
 	{
 		static HttpClient client;
+		static string client_proxy;
 
 		volatile bool done;
 
-		// Honours the http_proxy variable (the time server stand-in is reached that way).
+		// Honours the http_proxy variable as it is at each request (the time server stand-in is reached that way).
 		static HttpClient Client
 		{
 			get
 			{
-				if (client == null)
+				string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+				if (client == null || proxy != client_proxy)
 				{
-					string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+					client_proxy = proxy;
 					HttpClientHandler handler = new HttpClientHandler();
 					handler.UseProxy = true;
 					if (!string.IsNullOrEmpty(proxy))
