@@ -81,7 +81,7 @@ public static class Program
 				if (Enum.TryParse(rest, true, out key)) Engine.PressKey(key);
 				else Console.WriteLine("no key " + rest);
 				break;
-			case "gui": Engine.ClickGui(rest); break;
+			case "gui": Engine.ClickGui(rest.Replace("\\n", "\n")); break; // a typed \n is a line break, as show prints it
 			case "wait":
 				wait_until = clock.Elapsed.TotalSeconds + double.Parse(rest, CultureInfo.InvariantCulture);
 				break;
