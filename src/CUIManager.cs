@@ -642,6 +642,7 @@ public class CUIManager : MonoBehaviour
         // The object is registered before creation_fn runs. That way a component added there can
         // call get_object for this state without starting a second creation.
         ui_objects.Add(state, obj);
+        if ( state.ToString().StartsWith("POPUP_") ) popups.Add(obj);
 
         if ( ui_info.creation_fn != null )
             ui_info.creation_fn(obj);
