@@ -38,4 +38,28 @@ public class StartTests
 		Assert.Equal(77, CUserManager.Instance.owner.carrot);
 		Assert.Equal("Your Best [FFCD00]1,234[-]", GameScene.Label("label_your_best"));
 	}
+
+	[Fact]
+	public void Signed_in_the_leaderboard_score_fills_both_bests_and_offline_neither()
+	{
+		GameScene.Reset();
+		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("leaderboard_high_score", 321);
+		Engine.LoadScene("main");
+		GameScene.Run(3f);
+		GameScene.RunUntilLoaded();
+		Assert.Equal("Your Best [FFCD00]321[-]", GameScene.Label("label_your_best"));
+		Assert.Equal("World Best [FFCD00]321[-]", GameScene.Label("label_world_best"));
+
+		// Signed out before the sign-in answer: the data loads offline.
+		GameScene.Reset();
+		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("leaderboard_high_score", 321);
+		Engine.LoadScene("main");
+		Engine.Frame(GameScene.DT);
+		SA_Singleton<UM_GameServiceManager>.Instance.Disconnect();
+		GameScene.RunUntilLoaded();
+		Assert.Equal(CUILoading.LOADING_STEP.END, GameScene.Screen<CUILoading>(UISTATE.LOADING).current_loading_step);
+		Assert.Equal(10, CUserManager.Instance.owner.carrot);
+		Assert.Equal("Your Best [FFCD00]0[-]", GameScene.Label("label_your_best"));
+		Assert.Equal("World Best [FFCD00]0[-]", GameScene.Label("label_world_best"));
+	}
 }
