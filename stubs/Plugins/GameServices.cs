@@ -33,27 +33,25 @@ public class SA_Singleton<T> where T : class, new()
 	public static T Instance { get { return instance ?? (instance = new T()); } }
 }
 
-public enum UM_TimeSpan { ALL_TIME, WEEK, TODAY }
-public enum UM_CollectionType { GLOBAL, FRIENDS }
-public enum GPBoardTimeSpan { ALL_TIME, WEEK, TODAY }
-public enum GPCollectionType { GLOBAL, FRIENDS }
-public enum GPConnectionState { STATE_DISCONNECTED, STATE_CONNECTING, STATE_CONNECTED }
+public enum UM_TimeSpan { ALL_TIME }
+public enum UM_CollectionType { GLOBAL }
+public enum GPBoardTimeSpan { ALL_TIME }
+public enum GPCollectionType { GLOBAL }
+public enum GPConnectionState { STATE_DISCONNECTED, STATE_CONNECTED }
 
 public class UM_PlayerTemplate
 {
-	public string PlayerId { get; private set; }
-	public string Name { get; private set; }
+	public string PlayerId { get; }
 
-	public UM_PlayerTemplate(string id, string name)
+	public UM_PlayerTemplate(string id)
 	{
 		PlayerId = id;
-		Name = name;
 	}
 }
 
 public class UM_Score
 {
-	public long LongScore { get; private set; }
+	public long LongScore { get; }
 
 	public UM_Score(long score)
 	{
@@ -63,16 +61,12 @@ public class UM_Score
 
 public class UM_Leaderboard
 {
-	public string id { get; private set; }
-	List<UM_Score> scores = new List<UM_Score>();
+	public string id { get; }
+	List<UM_Score> scores;
 
-	public UM_Leaderboard(string id)
+	internal UM_Leaderboard(string id, List<UM_Score> scores)
 	{
 		this.id = id;
-	}
-
-	internal UM_Leaderboard(string id, List<UM_Score> scores) : this(id)
-	{
 		this.scores = scores;
 	}
 
@@ -84,8 +78,8 @@ public class UM_Leaderboard
 
 public class UM_LeaderboardResult
 {
-	public bool IsSucceeded { get; private set; }
-	public UM_Leaderboard Leaderboard { get; private set; }
+	public bool IsSucceeded { get; }
+	public UM_Leaderboard Leaderboard { get; }
 
 	public UM_LeaderboardResult(bool ok, UM_Leaderboard board)
 	{
@@ -108,18 +102,10 @@ public class UltimateMobileSettings
 			if (instance == null)
 			{
 				instance = new UltimateMobileSettings();
-				TextAsset asset = Resources.Load("UltimateMobileSettings") as TextAsset;
-				Hashtable h = asset != null ? XUtil.MiniJSON.jsonDecode(asset.text) as Hashtable : null;
-				if (h == null || !(h["leaderboards"] is ArrayList ids))
+				Hashtable h = (Hashtable)XUtil.MiniJSON.jsonDecode(((TextAsset)Resources.Load("UltimateMobileSettings")).text);
+				foreach (string id in (ArrayList)h["leaderboards"])
 				{
-					Debug.LogError("UltimateMobileSettings: Resources/UltimateMobileSettings missing or without \"leaderboards\"");
-				}
-				else
-				{
-					foreach (object id in ids)
-					{
-						instance.Leaderboards.Add(new UM_Leaderboard(id.ToString()));
-					}
+					instance.Leaderboards.Add(new UM_Leaderboard(id, null));
 				}
 			}
 			return instance;
@@ -146,8 +132,8 @@ public class UM_GameServiceManager : SA_Singleton<UM_GameServiceManager>
 		PluginRunner.NextFrame(() =>
 		{
 			IsConnected = true;
-			Player = new UM_PlayerTemplate("local_player", "Local Player");
-			Debug.Log("[Game services] Signed in as " + Player.Name);
+			Player = new UM_PlayerTemplate("local_player");
+			Debug.Log("[Game services] Signed in as Local Player");
 			OnPlayerConnected?.Invoke();
 			GooglePlayConnection.Raise(GPConnectionState.STATE_CONNECTED);
 			GooglePlayManager.RaiseAchievementsLoaded();
@@ -183,7 +169,7 @@ public class UM_GameServiceManager : SA_Singleton<UM_GameServiceManager>
 	// One player, so the list holds at most the player's best score (best first).
 	public void LoadTopScores(string leaderboardId, int maxResults, UM_TimeSpan timeSpan, UM_CollectionType collection)
 	{
-		List<UM_Score> list = Scores(leaderboardId).Take(maxResults).ToList();
+		List<UM_Score> list = Scores(leaderboardId);
 		PluginRunner.NextFrame(() => ActionScoresListLoaded?.Invoke(new UM_LeaderboardResult(true, new UM_Leaderboard(leaderboardId, list))));
 	}
 
@@ -195,7 +181,7 @@ public class UM_GameServiceManager : SA_Singleton<UM_GameServiceManager>
 	public void ShowLeaderBoardUI(string leaderboardId)
 	{
 		List<UM_Score> list = Scores(leaderboardId);
-		Debug.Log("[Game services] Leaderboard " + leaderboardId + ": " + (list.Count == 0 ? "no scores" : "1. " + (Player != null ? Player.Name : "Local Player") + " " + list[0].LongScore));
+		Debug.Log("[Game services] Leaderboard " + leaderboardId + ": " + (list.Count == 0 ? "no scores" : "1. Local Player " + list[0].LongScore));
 	}
 
 	public void ShowAchievementsUI()
@@ -243,8 +229,8 @@ public static class GooglePlayConnection
 
 public class GooglePlayResult
 {
-	public bool isSuccess { get; private set; }
-	public string message { get; private set; }
+	public bool isSuccess { get; }
+	public string message { get; }
 
 	public GooglePlayResult(bool ok, string message)
 	{
@@ -270,26 +256,15 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 public class ISN_Error
 {
-	public int Code { get; private set; }
-	public string Description { get; private set; }
-
-	public ISN_Error(int code, string description)
-	{
-		Code = code;
-		Description = description;
-	}
+	public int Code { get; }
+	public string Description { get; }
 }
 
+// Loading always succeeds here, so there is never an error.
 public class ISN_Result
 {
-	public bool IsSucceeded { get; private set; }
-	public ISN_Error Error { get; private set; }
-
-	public ISN_Result(bool ok, ISN_Error error)
-	{
-		IsSucceeded = ok;
-		Error = error;
-	}
+	public bool IsSucceeded { get { return true; } }
+	public ISN_Error Error { get; }
 }
 
 public static class GameCenterManager
@@ -300,6 +275,6 @@ public static class GameCenterManager
 
 	internal static void RaiseAchievementsLoaded()
 	{
-		OnAchievementsLoaded?.Invoke(new ISN_Result(true, null));
+		OnAchievementsLoaded?.Invoke(new ISN_Result());
 	}
 }

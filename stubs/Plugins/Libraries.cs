@@ -43,21 +43,19 @@ public static class Messenger
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInOutSine, easeOutExpo }
+	public enum EaseType { easeInOutSine }
 
 	Vector3 from;
 	Vector3 to;
 	float time;
 	float elapsed;
-	bool local;
-	EaseType ease;
 	string oncomplete;
 	object oncompleteparams;
 	GameObject oncompletetarget;
 
 	public static Hashtable Hash(params object[] args)
 	{
-		Hashtable h = new Hashtable(StringComparer.OrdinalIgnoreCase);
+		Hashtable h = new Hashtable();
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			h[args[i]] = args[i + 1];
@@ -65,62 +63,29 @@ public class iTween : MonoBehaviour
 		return h;
 	}
 
-	// Moves the object over `time` seconds of game time, then sends oncomplete(oncompleteparams) to oncompletetarget or the object.
+	// Moves the object to x, y, z (world) over `time` seconds of game time, easing in-out sine (the only ease the game asks for), then sends oncomplete(oncompleteparams) to oncompletetarget.
 	public static void MoveTo(GameObject target, Hashtable args)
 	{
-		Hashtable a = new Hashtable(StringComparer.OrdinalIgnoreCase);
-		foreach (DictionaryEntry e in args)
-		{
-			a[e.Key.ToString()] = e.Value;
-		}
 		iTween t = target.AddComponent<iTween>();
-		t.local = a["islocal"] is bool b && b;
-		t.from = t.local ? target.transform.localPosition : target.transform.position;
-		Vector3 to = a["position"] is Vector3 p ? p : t.from;
-		t.to = new Vector3(Num(a["x"], to.x), Num(a["y"], to.y), Num(a["z"], to.z));
-		t.time = Num(a["time"], 1f);
-		t.ease = a["easetype"] is EaseType et ? et : EaseType.easeOutExpo;
-		t.oncomplete = a["oncomplete"] as string;
-		t.oncompleteparams = a["oncompleteparams"];
-		t.oncompletetarget = a["oncompletetarget"] as GameObject;
-	}
-
-	static float Num(object o, float fallback)
-	{
-		return o == null ? fallback : Convert.ToSingle(o);
+		t.from = target.transform.position;
+		t.to = new Vector3(Convert.ToSingle(args["x"]), Convert.ToSingle(args["y"]), Convert.ToSingle(args["z"]));
+		t.time = Convert.ToSingle(args["time"]);
+		t.oncomplete = (string)args["oncomplete"];
+		t.oncompleteparams = args["oncompleteparams"];
+		t.oncompletetarget = (GameObject)args["oncompletetarget"];
 	}
 
 	void Update()
 	{
 		elapsed += Time.deltaTime;
-		float k = time > 0f ? Math.Min(1f, elapsed / time) : 1f;
-		float e = ease == EaseType.linear ? k : ease == EaseType.easeInOutSine ? 0.5f * (1f - (float)Math.Cos(Math.PI * k)) : (k >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * k));
-		Vector3 pos = from + (to - from) * e;
-		if (local)
-		{
-			transform.localPosition = pos;
-		}
-		else
-		{
-			transform.position = pos;
-		}
+		float k = Math.Min(1f, elapsed / time);
+		transform.position = from + (to - from) * (0.5f * (1f - (float)Math.Cos(Math.PI * k)));
 		if (k < 1f)
 		{
 			return;
 		}
 		Destroy(this);
-		if (!string.IsNullOrEmpty(oncomplete))
-		{
-			GameObject receiver = oncompletetarget != null ? oncompletetarget : gameObject;
-			if (oncompleteparams != null)
-			{
-				receiver.SendMessage(oncomplete, oncompleteparams);
-			}
-			else
-			{
-				receiver.SendMessage(oncomplete);
-			}
-		}
+		oncompletetarget.SendMessage(oncomplete, oncompleteparams);
 	}
 }
 
@@ -138,10 +103,6 @@ public class WWWHelper : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				instance = UnityEngine.Object.FindObjectOfType(typeof(WWWHelper)) as WWWHelper;
-			}
-			if (instance == null)
-			{
 				instance = new GameObject("WWWHelper").AddComponent<WWWHelper>();
 			}
 			return instance;
@@ -157,9 +118,6 @@ public class WWWHelper : MonoBehaviour
 	{
 		WWW www = new WWW(url);
 		yield return www;
-		if (OnHttpRequest != null)
-		{
-			OnHttpRequest(id, www);
-		}
+		OnHttpRequest?.Invoke(id, www);
 	}
 }

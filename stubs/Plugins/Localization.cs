@@ -1,6 +1,7 @@
 // Stand-in of NGUI's Localization, written for this project's calls: the Resources "Localization" CSV (first row KEY,EN,KR,...) and the language choice.
+using System;
 using System.Collections.Generic;
-using System.Text;
+using System.Linq;
 using UnityEngine;
 
 public static class Localization
@@ -10,6 +11,7 @@ public static class Localization
 	static string current;
 	static int column;
 
+	// Plain cells: no quotes or commas in the table.
 	static void Load()
 	{
 		if (table != null)
@@ -17,89 +19,15 @@ public static class Localization
 			return;
 		}
 		table = new Dictionary<string, string[]>();
-		languages = new List<string>();
-		TextAsset asset = Resources.Load("Localization") as TextAsset;
-		if (asset == null)
+		string[] lines = ((TextAsset)Resources.Load("Localization")).text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		languages = lines[0].Split(',').Skip(1).ToList();
+		foreach (string line in lines.Skip(1))
 		{
-			Debug.LogError("Localization: Resources/Localization not found");
+			string[] cells = line.Split(',');
+			table[cells[0]] = cells.Skip(1).ToArray();
 		}
-		else
-		{
-			List<List<string>> rows = ReadCsv(asset.text.TrimStart('\uFEFF'));
-			for (int i = 1; rows.Count > 0 && i < rows[0].Count; i++)
-			{
-				languages.Add(rows[0][i].Trim());
-			}
-			for (int r = 1; r < rows.Count; r++)
-			{
-				if (rows[r][0].Length > 0)
-				{
-					table[rows[r][0]] = rows[r].GetRange(1, rows[r].Count - 1).ToArray();
-				}
-			}
-		}
-		Select(PlayerPrefs.HasKey("Language") ? PlayerPrefs.GetString("Language") : (languages.Count > 0 ? languages[0] : "EN"));
-	}
-
-	static void Select(string lang)
-	{
-		current = lang;
-		column = languages.IndexOf(lang);
-	}
-
-	// Quoted fields may hold commas, line breaks and doubled quotes; a written \n becomes a line break, as in NGUI.
-	static List<List<string>> ReadCsv(string s)
-	{
-		List<List<string>> rows = new List<List<string>>();
-		List<string> row = new List<string>();
-		StringBuilder cell = new StringBuilder();
-		bool quoted = false;
-		for (int i = 0; i <= s.Length; i++)
-		{
-			char c = i < s.Length ? s[i] : '\n';
-			if (quoted)
-			{
-				if (c != '"')
-				{
-					cell.Append(c);
-				}
-				else if (i + 1 < s.Length && s[i + 1] == '"')
-				{
-					cell.Append('"');
-					i++;
-				}
-				else
-				{
-					quoted = false;
-				}
-			}
-			else if (c == '"')
-			{
-				quoted = true;
-			}
-			else if (c == ',' || c == '\n' || c == '\r')
-			{
-				row.Add(cell.ToString().Replace("\\n", "\n"));
-				cell.Clear();
-				if (c != ',')
-				{
-					if (c == '\r' && i + 1 < s.Length && s[i + 1] == '\n')
-					{
-						i++;
-					}
-					if (row.Count > 1 || row[0].Length > 0)
-					{
-						rows.Add(row);
-					}
-					row = new List<string>();
-				}
-			}
-			else
-			{
-				cell.Append(c);
-			}
-		}
-		return rows;
+		current = PlayerPrefs.HasKey("Language") ? PlayerPrefs.GetString("Language") : languages[0];
+		column = languages.IndexOf(current);
 	}
 
 	// Setting it switches the texts, sends OnLocalize to every active object that has a handler, and keeps the choice for the next start.
@@ -113,7 +41,7 @@ public static class Localization
 		set
 		{
 			Load();
-			Select(value);
+			column = languages.IndexOf(current = value);
 			PlayerPrefs.SetString("Language", value);
 			List<GameObject> receivers = new List<GameObject>();
 			foreach (GameObject root in new List<GameObject>(Engine.SceneObjects))
@@ -140,15 +68,11 @@ public static class Localization
 		}
 	}
 
-	// The current language's text; an empty cell or a language without a column gives the first language's; a missing key gives the key.
+	// The current language's text; a language without a column gives the first language's; a missing key gives the key.
 	public static string Get(string key)
 	{
 		Load();
 		string[] row;
-		if (key == null || !table.TryGetValue(key, out row) || row.Length == 0)
-		{
-			return key;
-		}
-		return column >= 0 && column < row.Length && row[column].Length > 0 ? row[column] : row[0];
+		return table.TryGetValue(key, out row) ? row[Math.Max(column, 0)] : key;
 	}
 }

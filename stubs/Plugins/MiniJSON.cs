@@ -72,13 +72,13 @@ namespace XUtil
 			{
 				sb.Append("null");
 			}
-			else if (o is string || o is char)
-			{
-				sb.Append(JsonSerializer.Serialize(o.ToString(), plain));
-			}
 			else if (o is bool b)
 			{
 				sb.Append(b ? "true" : "false");
+			}
+			else if (o is int || o is double)
+			{
+				sb.Append(((IFormattable)o).ToString(null, CultureInfo.InvariantCulture));
 			}
 			else if (o is IDictionary d)
 			{
@@ -104,21 +104,9 @@ namespace XUtil
 				}
 				sb.Append(']');
 			}
-			else if (o is float f)
-			{
-				sb.Append(f.ToString("R", CultureInfo.InvariantCulture));
-			}
-			else if (o is double n)
-			{
-				sb.Append(n.ToString("R", CultureInfo.InvariantCulture));
-			}
-			else if (o is IConvertible c && !(o is Enum) && c.GetTypeCode() >= TypeCode.SByte && c.GetTypeCode() <= TypeCode.Decimal)
-			{
-				sb.Append(c.ToString(CultureInfo.InvariantCulture));
-			}
 			else
 			{
-				Write(sb, o.ToString());
+				sb.Append(JsonSerializer.Serialize(o.ToString(), plain));
 			}
 		}
 	}

@@ -10,17 +10,14 @@ public class UIWidget : MonoBehaviour
 	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
 	public Pivot pivot = Pivot.Center;
-	public Color color = Color.white;
-	protected int mWidth = 100;
-	protected int mHeight = 100;
 
-	public virtual int width { get { return mWidth; } set { mWidth = value; } }
-	public virtual int height { get { return mHeight; } set { mHeight = value; } }
+	public virtual int width { get; set; } = 100;
+	public virtual int height { get; set; } = 100;
 }
 
 public class UILabel : UIWidget
 {
-	static readonly Regex codes = new Regex(@"\[([0-9A-Fa-f]{6}([0-9A-Fa-f]{2})?|-|/?[bius]|/?su[bp])\]");
+	static readonly Regex codes = new Regex(@"\[([0-9A-Fa-f]{6}|-)\]");
 
 	public int fontSize = 20;
 	public Color effectColor = Color.white;
@@ -30,8 +27,8 @@ public class UILabel : UIWidget
 
 	// Size follows the text as it shows (colour codes removed): characters x half the font size, lines x font size.
 	string[] Lines { get { return codes.Replace(mText, "").Split('\n'); } }
-	public override int width { get { return Lines.Max(l => l.Length) * fontSize / 2; } set { } }
-	public override int height { get { return Lines.Length * fontSize; } set { } }
+	public override int width { get { return Lines.Max(l => l.Length) * fontSize / 2; } }
+	public override int height { get { return Lines.Length * fontSize; } }
 }
 
 public class UISprite : UIWidget
@@ -48,9 +45,7 @@ public class UITexture : UIWidget
 
 public class UISlider : MonoBehaviour
 {
-	float mValue;
-
-	public float value { get { return mValue; } set { mValue = value < 0f ? 0f : (value > 1f ? 1f : value); } }
+	public float value;
 }
 
 public class UIPanel : MonoBehaviour
@@ -104,13 +99,9 @@ public class UICenterOnChild : MonoBehaviour
 	// Moves the panel above (this object's parent) so that the target comes to where the panel's centre first was.
 	public void CenterOn(Transform target)
 	{
-		if (target == null)
-		{
-			return;
-		}
 		if (panel == null)
 		{
-			panel = transform.parent != null ? transform.parent : transform;
+			panel = transform.parent;
 			center = panel.position;
 		}
 		panel.position = panel.position + (center - target.position);
@@ -124,9 +115,6 @@ public class UIGrid : MonoBehaviour
 	public Arrangement arrangement;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public int maxPerLine;
-	public bool hideInactive = true;
-	public bool repositionNow;
 	public Comparison<Transform> onCustomSort;
 	int laidOut = -1;
 
@@ -138,7 +126,7 @@ public class UIGrid : MonoBehaviour
 	// Children added or shown later are laid out again on the next frame.
 	void Update()
 	{
-		if (repositionNow || Children().Count != laidOut)
+		if (Children().Count != laidOut)
 		{
 			Reposition();
 		}
@@ -149,7 +137,7 @@ public class UIGrid : MonoBehaviour
 		List<Transform> list = new List<Transform>();
 		foreach (Transform t in GetComponentsInChildren<Transform>(true))
 		{
-			if (t.parent == transform && (!hideInactive || t.gameObject.activeSelf))
+			if (t.parent == transform && t.gameObject.activeSelf)
 			{
 				list.Add(t);
 			}
@@ -159,7 +147,6 @@ public class UIGrid : MonoBehaviour
 
 	public void Reposition()
 	{
-		repositionNow = false;
 		List<Transform> list = Children();
 		if (onCustomSort != null)
 		{
@@ -167,10 +154,8 @@ public class UIGrid : MonoBehaviour
 		}
 		for (int i = 0; i < list.Count; i++)
 		{
-			int a = maxPerLine > 0 ? i % maxPerLine : i;
-			int b = maxPerLine > 0 ? i / maxPerLine : 0;
 			float z = list[i].localPosition.z;
-			list[i].localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * a, 0f - cellHeight * b, z) : new Vector3(cellWidth * b, 0f - cellHeight * a, z);
+			list[i].localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * i, 0f, z) : new Vector3(0f, 0f - cellHeight * i, z);
 		}
 		laidOut = list.Count;
 	}
@@ -190,11 +175,10 @@ public class UIToggle : MonoBehaviour
 	bool on;
 	bool started;
 
-	public bool value { get { return started ? on : startsActive; } set { Set(value); } }
+	public bool value { get { return started ? on : startsActive; } }
 
 	void OnEnable()
 	{
-		list.RemoveAll(t => t == null);
 		list.Add(this);
 	}
 
@@ -206,21 +190,15 @@ public class UIToggle : MonoBehaviour
 	// As NGUI: the starting state is applied as a change, so onChange runs once for every toggle.
 	void Start()
 	{
-		if (started)
-		{
-			return;
-		}
 		on = !startsActive;
 		started = true;
 		Set(startsActive);
 	}
 
+	// Every toggle here is grouped, so a click turns it on.
 	void OnClick()
 	{
-		if (enabled)
-		{
-			Set(group == 0 ? !value : true);
-		}
+		Set(true);
 	}
 
 	public void Set(bool state)
@@ -234,11 +212,11 @@ public class UIToggle : MonoBehaviour
 		{
 			return;
 		}
-		if (group != 0 && state)
+		if (state)
 		{
 			foreach (UIToggle t in list.ToArray())
 			{
-				if (t != null && t != this && t.group == group)
+				if (t != this && t.group == group)
 				{
 					t.Set(false);
 				}
@@ -248,7 +226,7 @@ public class UIToggle : MonoBehaviour
 		UIToggle prev = current;
 		current = this;
 		EventDelegate.Execute(onChange);
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+		if (eventReceiver != null)
 		{
 			eventReceiver.SendMessage(functionName, on);
 		}
@@ -259,7 +237,7 @@ public class UIToggle : MonoBehaviour
 	{
 		foreach (UIToggle t in list)
 		{
-			if (t != null && t.group == group && t.value)
+			if (t.group == group && t.value)
 			{
 				return t;
 			}
@@ -268,11 +246,10 @@ public class UIToggle : MonoBehaviour
 	}
 }
 
-// Shows `activate` and hides `deactivate` while the toggle on the same object is on (the shop's tabs use it).
+// Shows `activate` while the toggle on the same object is on and hides it while off (the shop's tabs use it).
 public class UIToggledObjects : MonoBehaviour
 {
-	public GameObject[] activate = new GameObject[0];
-	public GameObject[] deactivate = new GameObject[0];
+	public GameObject[] activate;
 
 	void Awake()
 	{
@@ -290,10 +267,6 @@ public class UIToggledObjects : MonoBehaviour
 		{
 			NGUITools.SetActive(go, on);
 		}
-		foreach (GameObject go in deactivate)
-		{
-			NGUITools.SetActive(go, !on);
-		}
 	}
 }
 
@@ -304,10 +277,7 @@ public class UIButtonMessage : MonoBehaviour
 
 	void OnClick()
 	{
-		if (enabled && !string.IsNullOrEmpty(functionName))
-		{
-			(target != null ? target : gameObject).SendMessage(functionName, gameObject);
-		}
+		(target != null ? target : gameObject).SendMessage(functionName, gameObject);
 	}
 }
 

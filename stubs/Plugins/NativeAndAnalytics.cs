@@ -61,7 +61,7 @@ public static class UM_ShareUtility
 
 namespace WPG
 {
-	public enum AndroidDialogResult { YES, NO, CLOSED }
+	public enum AndroidDialogResult { YES, NO }
 
 	// The dialog is only printed; no answer comes back.
 	public class AndroidDialog
