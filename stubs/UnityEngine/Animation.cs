@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public class AnimationState
 	{
-		internal float start;
+		internal float start, length;
 
 		internal AnimationState(string name, float length)
 		{
@@ -17,7 +17,6 @@ namespace UnityEngine
 		}
 
 		public string name { get; private set; }
-		public float length { get; private set; }
 		public float speed { get; set; }
 		public float time { get; internal set; }
 	}
@@ -75,17 +74,12 @@ namespace UnityEngine
 			get { return run.states.Find(s => s.name == name); }
 		}
 
-		public bool isPlaying
-		{
-			get { return run.current != null; }
-		}
-
-		public bool Play(string animation)
+		public void Play(string animation)
 		{
 			Run r = run;
 			AnimationState s = this[animation];
 			if (s == null)
-				return false;
+				return;
 			r.queue.Clear();
 			if (r.current != s)
 			{
@@ -93,7 +87,6 @@ namespace UnityEngine
 				s.start = Time.time;
 				s.time = 0f;
 			}
-			return true;
 		}
 
 		public void PlayQueued(string animation)

@@ -24,16 +24,13 @@ namespace UnityEngine
 
 		public AnimationCurve(params Keyframe[] keys)
 		{
-			this.keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
-			System.Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
+			this.keys = keys;
 		}
 
-		// Hermite spline through the keys with their tangents; clamped outside the first and last key.
+		// Hermite spline through the keys (in time order) with their tangents; clamped outside the first and last key.
 		public float Evaluate(float t)
 		{
 			int n = keys.Length;
-			if (n == 0)
-				return 0f;
 			if (t <= keys[0].time)
 				return keys[0].value;
 			if (t >= keys[n - 1].time)
@@ -43,8 +40,6 @@ namespace UnityEngine
 				i++;
 			Keyframe a = keys[i], b = keys[i + 1];
 			float dt = b.time - a.time;
-			if (dt <= 0f)
-				return b.value;
 			float s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
 			return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * dt * a.outTangent
 				+ (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;

@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		internal static void SetPersistent(string path)
 		{
-			if (path == null) return;
 			persistent = Path.GetFullPath(path).TrimEnd('/');
 			Directory.CreateDirectory(persistent);
 		}
@@ -80,9 +79,7 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
 		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { string v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
+		public static int GetInt(string key) { string v = Get(key, "i"); return v == null ? 0 : int.Parse(v, CultureInfo.InvariantCulture); }
 
 		public static void DeleteKey(string key)
 		{

@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine, written for this project's calls: AudioClip and AudioSource (nothing is heard).
-using System;
 using System.IO;
 using System.Text;
 
@@ -34,10 +33,7 @@ namespace UnityEngine
 						}
 						else if (id == "data" && byteRate > 0)
 						{
-							AudioClip clip = new AudioClip();
-							clip.name = Path.GetFileNameWithoutExtension(file);
-							clip.length = (float)size / byteRate;
-							return clip;
+							return new AudioClip { length = (float)size / byteRate };
 						}
 						r.BaseStream.Position = next;
 					}

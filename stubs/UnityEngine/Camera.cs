@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
 		public RenderTexture targetTexture { get; set; }
 
 		// The first enabled camera on an active object tagged MainCamera.
@@ -48,7 +47,7 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 pos)
 		{
-			Vector3 origin = ViewportToWorldPoint(new Vector3(pos.x / pixelWidth, pos.y / pixelHeight, nearClipPlane));
+			Vector3 origin = ViewportToWorldPoint(new Vector3(pos.x / pixelWidth, pos.y / pixelHeight, 0.3f));
 			return new Ray(origin, transform.rotation * Vector3.forward);
 		}
 	}

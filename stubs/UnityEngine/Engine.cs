@@ -242,18 +242,9 @@ namespace UnityEngine
 			if (o == null) return;
 			if (o is GameObject g)
 			{
-				if (!g.scene)
-				{
-					Debug.LogError("Destroying assets is not permitted: " + g.name);
-					return;
-				}
 				if (g.activeInHierarchy) Deactivate(g);
 				Kill(g);
 				g.transform.parent?.children.Remove(g.transform);
-			}
-			else if (o is Transform)
-			{
-				Debug.LogError("Destroying the transform component is not allowed.");
 			}
 			else if (o is Component c)
 			{
@@ -314,13 +305,12 @@ namespace UnityEngine
 		{
 			try
 			{
-				if (m.Invoke(mb, args) is IEnumerator e) StartRoutine(mb, e);
+				m.Invoke(mb, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				Console.Error.WriteLine(e.InnerException);
 			}
-
 		}
 
 		// SendMessage: a method without parameters gets no value; a parameter that does not fit the
@@ -392,7 +382,6 @@ namespace UnityEngine
 				return;
 			}
 			object w = c.it.Current;
-			if (w is IEnumerator nested) w = StartRoutine(c.owner, nested);
 			c.wait = w;
 			c.frame = frame;
 			if (w is WaitForSeconds s) c.until = Time.time + s.seconds;

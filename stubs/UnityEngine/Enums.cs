@@ -4,7 +4,6 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27,
 		A = 97,
 		P = 112,
@@ -38,6 +37,5 @@ namespace UnityEngine
 	public enum TextureFormat
 	{
 		RGB24 = 3,
-		RGBA32 = 4,
 	}
 }

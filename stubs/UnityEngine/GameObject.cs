@@ -15,8 +15,6 @@ namespace UnityEngine
 		public int layer;
 		public Transform transform { get { return tr; } }
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true)
 		{
 			Engine.Register(this);

@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine, written for this project's calls: Shader, Material, Renderer, MeshRenderer, SkinnedMeshRenderer.
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -8,54 +7,40 @@ namespace UnityEngine
 	{
 		public static Shader Find(string name)
 		{
-			Shader s = new Shader();
-			s.name = name;
-			return s;
+			return new Shader { name = name };
 		}
 	}
 
-	// Every material has a "_Color" (its color, white at first) and a main texture.
+	// A material's one color is "_Color" (white at first); it has a main texture too.
 	public class Material : Object
 	{
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
 		public Material(Shader shader)
 		{
-			this.shader = shader;
-			colors["_Color"] = Color.white;
 		}
 
 		internal Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
-			colors = new Dictionary<string, Color>(source.colors);
+			color = source.color;
 			name = source.name;
 		}
 
-		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
-
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
+		public Color color { get; set; } = Color.white;
 
 		public bool HasProperty(string name)
 		{
-			return name == "_MainTex" || colors.ContainsKey(name);
+			return name == "_Color" || name == "_MainTex";
 		}
 
 		public Color GetColor(string name)
 		{
-			Color c;
-			return colors.TryGetValue(name, out c) ? c : Color.clear;
+			return color;
 		}
 
 		public void SetColor(string name, Color value)
 		{
-			colors[name] = value;
+			color = value;
 		}
 	}
 
@@ -67,13 +52,7 @@ namespace UnityEngine
 
 		public Material sharedMaterial
 		{
-			get
-			{
-				if (shared == null)
-					shared = new Material(Shader.Find("Standard"));
-				return shared;
-			}
-			set { shared = value; }
+			get { return shared ?? (shared = new Material(Shader.Find("Standard"))); }
 		}
 
 		// The renderer's own copy of its shared material, made on first use (kept outside the fields so that Instantiate does not share it).

@@ -5,21 +5,14 @@ namespace UnityEngine
 {
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
+		public const float Deg2Rad = (float)Math.PI / 180f;
 
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 
-		public static float Clamp(float v, float min, float max)
-		{
-			return v < min ? min : (v > max ? max : v);
-		}
-
 		public static float Clamp01(float v)
 		{
-			return Clamp(v, 0f, 1f);
+			return v < 0f ? 0f : (v > 1f ? 1f : v);
 		}
 
 		public static float Lerp(float a, float b, float t)
@@ -39,11 +32,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
-		public static float value
-		{
-			get { lock (rng) return (float)rng.NextDouble(); }
-		}
-
 		// max excluded, as Unity's int Range
 		public static int Range(int min, int max)
 		{
@@ -54,7 +42,7 @@ namespace UnityEngine
 
 		public static float Range(float min, float max)
 		{
-			return min + (max - min) * value;
+			lock (rng) return min + (max - min) * (float)rng.NextDouble();
 		}
 	}
 }

@@ -35,14 +35,13 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 
-		// Components (or objects) of the type on active scene objects, in creation order.
+		// Components of the type on active scene objects, in creation order.
 		internal static Object[] FindObjectsOfType(Type type)
 		{
 			var list = new List<Object>();
 			foreach (GameObject g in Engine.objects)
 			{
 				if (g.destroyed || !g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) list.Add(g);
 				foreach (Component c in g.components) if (type.IsInstanceOfType(c)) list.Add(c);
 			}
 			Array a = Array.CreateInstance(type, list.Count);
@@ -56,13 +55,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject src = original as GameObject ?? (original as Component)?.go;
-			if (src == null)
-			{
-				Object o = (Object)original.MemberwiseClone();
-				o.name = original.name + "(Clone)";
-				return o;
-			}
+			var src = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component, Component)>();
 			var made = new List<GameObject>();
@@ -73,7 +66,7 @@ namespace UnityEngine
 			foreach (var (a, b) in pairs) CopyFields(a, b, a.GetType(), map);
 			foreach (GameObject g in made) Engine.Register(g);
 			Engine.Activate(root);
-			return (Object)map[original];
+			return root;
 		}
 
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map, List<(Component, Component)> pairs, List<GameObject> made)
@@ -107,9 +100,9 @@ namespace UnityEngine
 			return g;
 		}
 
-		// All instance fields are copied. Lists and arrays get new copies; [Serializable] classes of
-		// the project are copied deeply; BCL containers (dictionaries, sets) keep the copy's own
-		// initial value, as Unity does for fields it does not serialize.
+		// All instance fields are copied. Lists and arrays get new copies; BCL containers
+		// (dictionaries, sets) keep the copy's own initial value, as Unity does for fields it does
+		// not serialize.
 		static void CopyFields(object src, object dst, Type type, Dictionary<object, object> map)
 		{
 			for (Type t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
@@ -124,7 +117,6 @@ namespace UnityEngine
 		}
 
 		static bool Bcl(Type t) { return (t.Namespace ?? "").StartsWith("System"); }
-		static bool Deep(Type t) { return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !Bcl(t); }
 
 		static object Map(object v, Dictionary<object, object> map)
 		{
@@ -145,23 +137,9 @@ namespace UnityEngine
 				foreach (object e in list) nl.Add(Map(e, map));
 				return nl;
 			}
-			if (v is Delegate d)
-			{
-				Delegate[] parts = d.GetInvocationList();
-				if (parts.Length == 1 && d.Target is Object && map.TryGetValue(d.Target, out object nt))
-					return Delegate.CreateDelegate(d.GetType(), nt, d.Method);
-				return v;
-			}
-			if (Deep(v.GetType()))
-			{
-				object n = memberwise.Invoke(v, null);
-				map[v] = n;
-				CopyFields(v, n, v.GetType(), map);
-				return n;
-			}
+			if (v is Delegate d && d.GetInvocationList().Length == 1 && d.Target is Object && map.TryGetValue(d.Target, out object nt))
+				return Delegate.CreateDelegate(d.GetType(), nt, d.Method);
 			return v;
 		}
-
-		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 	}
 }

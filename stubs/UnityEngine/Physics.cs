@@ -5,9 +5,7 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		internal bool on = true;
-
-		public bool enabled { get { return on; } set { on = value; } }
+		public bool enabled { get; set; } = true;
 
 		internal Rigidbody attachedRigidbody
 		{
@@ -21,8 +19,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
-		internal virtual void Box(out Vector3 min, out Vector3 max) { min = max = transform.position; }
 	}
 
 	public class BoxCollider : Collider
@@ -31,7 +27,7 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one;
 
 		// The world box around center and size, through the transform.
-		internal override void Box(out Vector3 min, out Vector3 max)
+		internal void Box(out Vector3 min, out Vector3 max)
 		{
 			Transform t = transform;
 			Vector3 c = t.TransformPoint(center), h = Vector3.Scale(t.lossyScale, size) * 0.5f;
@@ -68,7 +64,7 @@ namespace UnityEngine
 			{
 				if (g.destroyed || !g.activeInHierarchy) continue;
 				foreach (Component c in g.components)
-					if (c is BoxCollider b && b.on && !b.destroyed)
+					if (c is BoxCollider b && b.enabled && !b.destroyed)
 					{
 						var it = new Item { c = b, body = bodies ? b.attachedRigidbody : null };
 						b.Box(out it.min, out it.max);
@@ -119,22 +115,18 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			float best = float.MaxValue;
 			foreach (Item it in Boxes(false))
-			{
-				float near = 0f, far = float.MaxValue;
-				if (Slab(ray.origin.x, ray.direction.x, it.min.x, it.max.x, ref near, ref far)
-					&& Slab(ray.origin.y, ray.direction.y, it.min.y, it.max.y, ref near, ref far)
-					&& Slab(ray.origin.z, ray.direction.z, it.min.z, it.max.z, ref near, ref far)
-					&& near < best)
-				{
-					best = near;
-					hitInfo.point = ray.origin + ray.direction * near;
-					hitInfo.distance = near;
-					hitInfo.collider = it.c;
-				}
-			}
-			return best < float.MaxValue;
+				if (Hit(ray, it.min, it.max)) return true;
+			return false;
+		}
+
+		// Slab test of a ray against a world box.
+		internal static bool Hit(Ray ray, Vector3 min, Vector3 max)
+		{
+			float near = 0f, far = float.MaxValue;
+			return Slab(ray.origin.x, ray.direction.x, min.x, max.x, ref near, ref far)
+				&& Slab(ray.origin.y, ray.direction.y, min.y, max.y, ref near, ref far)
+				&& Slab(ray.origin.z, ray.direction.z, min.z, max.z, ref near, ref far);
 		}
 
 		static bool Slab(float o, float d, float min, float max, ref float near, ref float far)

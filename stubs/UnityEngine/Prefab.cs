@@ -4,17 +4,15 @@
 //   name Component Component(field=value;field=value) @tag=wall @layer=8 @active=false @position=x,y,z @rotation=x,y,z @scale=x,y,z
 // - Two more spaces of indentation than the line above make the object a child of it; the first
 //   object is the root (one root per file). A line starting with # is a comment.
-// - Components are found by simple (or full) type name in the loaded assemblies, then in the
-//   *.dll files next to the program. Naming Transform sets fields of the object's transform.
+// - Components are found by simple type name in the loaded assemblies.
 // - field is a field or property, private ones too, of the component or its base classes. Values:
 //   numbers, true/false, enum members by name, text ("quoted" when it holds spaces, ';' or ')'),
 //   x,y[,z[,w]] for Vector2/Vector3/Color/Rect (any struct with a constructor of that many
-//   floats), a|b|c for arrays and List<T>, the name of an object of the same prefab for a
+//   floats), a|b|c for arrays, the name of an object of the same prefab for a
 //   GameObject field or a component field (that object's component of the field's type),
-//   res:path for a Resources asset, null.
+//   res:path for a Resources asset.
 // - @position, @rotation (Euler degrees) and @scale are local.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -75,7 +73,7 @@ namespace UnityEngine
 					int p = tk.IndexOf('(');
 					string typeName = p < 0 ? tk : tk.Substring(0, p);
 					Type type = FindType(typeName) ?? throw Error(file, n, "no component type " + typeName);
-					Component c = type == typeof(Transform) ? g.transform : g.AddComponent(type);
+					Component c = g.AddComponent(type);
 					if (p < 0) continue;
 					if (!tk.EndsWith(")")) throw Error(file, n, tk);
 					foreach (string kv in Split(tk.Substring(p + 1, tk.Length - p - 2), ';', false))
@@ -156,22 +154,14 @@ namespace UnityEngine
 		static object Value(Type type, string v, Dictionary<string, GameObject> byName)
 		{
 			if (type == typeof(string)) return Unquote(v);
-			if (v == "null") return null;
 			if (v.StartsWith("res:")) return Resources.Load(v.Substring(4), type) ?? throw new FileNotFoundException("no asset " + v);
 			if (type.IsEnum) return Enum.Parse(type, v, true);
-			if (type == typeof(bool)) return bool.Parse(v);
 			if (type.IsPrimitive) return Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
-			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-			if (element != null)
+			if (type.IsArray)
 			{
 				List<string> parts = Split(v, '|', false);
-				IList list = type.IsArray ? Array.CreateInstance(element, parts.Count) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < parts.Count; i++)
-				{
-					object e = Value(element, parts[i], byName);
-					if (type.IsArray) list[i] = e;
-					else list.Add(e);
-				}
+				Array list = Array.CreateInstance(type.GetElementType(), parts.Count);
+				for (int i = 0; i < parts.Count; i++) list.SetValue(Value(type.GetElementType(), parts[i], byName), i);
 				return list;
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -189,53 +179,23 @@ namespace UnityEngine
 			throw new FormatException("no way to read a " + type.Name);
 		}
 
-		// Component types by simple and full name, from the loaded assemblies and the dlls next to the program.
+		// Component types by simple name, from the loaded assemblies.
 		static Type FindType(string name)
 		{
-			for (int pass = 0; pass < 2; pass++)
+			Assembly[] all = AppDomain.CurrentDomain.GetAssemblies();
+			if (types == null || all.Length != assemblies)
 			{
-				Assembly[] all = AppDomain.CurrentDomain.GetAssemblies();
-				if (types == null || all.Length != assemblies)
+				types = new Dictionary<string, Type>();
+				assemblies = all.Length;
+				foreach (Assembly a in all)
 				{
-					types = new Dictionary<string, Type>();
-					assemblies = all.Length;
-					foreach (Assembly a in all)
-					{
-						if (Skip(a.GetName().Name)) continue;
-						Type[] ts;
-						try
-						{
-							ts = a.GetTypes();
-						}
-						catch (ReflectionTypeLoadException e)
-						{
-							ts = e.Types.Where(x => x != null).ToArray();
-						}
-						foreach (Type t in ts)
-							if (typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition)
-							{
-								types.TryAdd(t.Name, t);
-								types.TryAdd(t.FullName, t);
-							}
-					}
-				}
-				if (types.TryGetValue(name, out Type found)) return found;
-				if (pass > 0) break;
-				var loaded = new HashSet<string>(all.Select(a => a.GetName().Name));
-				foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-				{
-					string n = Path.GetFileNameWithoutExtension(dll);
-					if (loaded.Contains(n) || Skip(n)) continue;
-					try
-					{
-						Assembly.LoadFrom(dll);
-					}
-					catch (Exception)
-					{
-					}
+					if (Skip(a.GetName().Name)) continue;
+					foreach (Type t in a.GetTypes())
+						if (typeof(Component).IsAssignableFrom(t) && !t.IsGenericTypeDefinition)
+							types.TryAdd(t.Name, t);
 				}
 			}
-			return null;
+			return types.TryGetValue(name, out Type found) ? found : null;
 		}
 
 		static bool Skip(string assembly)

@@ -29,35 +29,9 @@ namespace UnityEngine
 		}
 
 		// Unity's order: about z, then x, then y.
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-		}
-
 		public static Quaternion Euler(Vector3 euler)
 		{
-			return Euler(euler.x, euler.y, euler.z);
-		}
-
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				Vector3 f = this * Vector3.forward;
-				Vector3 u = this * Vector3.up;
-				float ex = (float)Math.Asin(Mathf.Clamp(-f.y, -1f, 1f)) * Mathf.Rad2Deg;
-				float ey = (float)Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-				// roll: angle of the up vector after undoing yaw and pitch
-				Vector3 u2 = Inverse(Euler(ex, ey, 0f)) * u;
-				float ez = (float)Math.Atan2(-u2.x, u2.y) * Mathf.Rad2Deg;
-				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-			}
-		}
-
-		static float Wrap(float a)
-		{
-			a %= 360f;
-			return a < 0f ? a + 360f : a;
+			return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
 		}
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
@@ -118,7 +92,5 @@ namespace UnityEngine
 			Vector3 t = Vector3.Cross(u, v) * 2f;
 			return v + t * q.w + Vector3.Cross(u, t);
 		}
-
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 		static readonly string[] kinds = { ".prefab", ".json", ".txt", ".csv", ".wav", ".png" };
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -27,45 +27,23 @@ namespace UnityEngine
 					cache[key] = o;
 				}
 				if (type.IsInstanceOfType(o)) return o;
-				if (o is GameObject g && typeof(Component).IsAssignableFrom(type) && g.GetComponent(type) != null) return g.GetComponent(type);
 			}
 			return null;
 		}
 
-		// The path in the Resources folder, matching names regardless of case.
 		static string Find(string relative)
 		{
-			string at = Path.Combine(AppContext.BaseDirectory, "Resources");
-			string[] parts = relative.Split('/');
-			for (int i = 0; i < parts.Length; i++)
-			{
-				bool last = i == parts.Length - 1;
-				string next = Path.Combine(at, parts[i]);
-				if (last ? File.Exists(next) : Directory.Exists(next))
-				{
-					at = next;
-					continue;
-				}
-				if (!Directory.Exists(at)) return null;
-				next = null;
-				foreach (string e in last ? Directory.GetFiles(at) : Directory.GetDirectories(at))
-					if (string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase)) next = e;
-				if (next == null) return null;
-				at = next;
-			}
-			return at;
+			string file = Path.Combine(AppContext.BaseDirectory, "Resources", relative);
+			return File.Exists(file) ? file : null;
 		}
 
-		// Scene objects and loaded assets (prefab templates with their children too).
+		// Components on scene objects and on loaded prefab templates (with their children).
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			var list = new List<Object>();
 			foreach (GameObject g in Engine.objects) if (!g.destroyed) Add(g, type, list, false);
 			foreach (Object o in cache.Values)
-			{
 				if (o is GameObject g) Add(g, type, list, true);
-				else if (type.IsInstanceOfType(o)) list.Add(o);
-			}
 			Array a = Array.CreateInstance(type, list.Count);
 			for (int i = 0; i < list.Count; i++) a.SetValue(list[i], i);
 			return (Object[])a;
@@ -73,7 +51,6 @@ namespace UnityEngine
 
 		static void Add(GameObject g, Type type, List<Object> list, bool children)
 		{
-			if (type.IsInstanceOfType(g)) list.Add(g);
 			foreach (Component c in g.components) if (type.IsInstanceOfType(c)) list.Add(c);
 			if (children) foreach (Transform t in g.transform.children) Add(t.go, type, list, true);
 		}

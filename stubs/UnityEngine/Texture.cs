@@ -27,59 +27,39 @@ namespace UnityEngine
 		static readonly byte[] signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
 		static uint[] crcTable;
 
-		bool alpha;
-		byte[] rgba;
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+		public Texture2D(int width, int height)
 		{
+			Resize(width, height);
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
 		{
-			alpha = format != TextureFormat.RGB24;
-			Resize(width, height);
 		}
 
 		internal void Resize(int w, int h)
 		{
 			width = w;
 			height = h;
-			rgba = new byte[Math.Max(0, w * h * 4)];
 		}
 
-		// Nothing is rendered, so what is read is opaque black.
+		// Nothing is rendered: every pixel is black, before and after.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			for (int y = 0; y < (int)source.height; y++)
-				for (int x = 0; x < (int)source.width; x++)
-				{
-					int px = destX + x, py = destY + y;
-					if (px < 0 || py < 0 || px >= width || py >= height)
-						continue;
-					int i = (py * width + px) * 4;
-					rgba[i] = rgba[i + 1] = rgba[i + 2] = 0;
-					rgba[i + 3] = 255;
-				}
 		}
 
 		public void Apply()
 		{
 		}
 
+		// RGB, the format the captures ask for; all rows black.
 		public byte[] EncodeToPNG()
 		{
-			int bpp = alpha ? 4 : 3;
 			MemoryStream raw = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Optimal, true))
 			{
-				byte[] row = new byte[1 + width * bpp];
-				// PNG rows go top to bottom; Unity's pixel rows go bottom to top.
-				for (int y = height - 1; y >= 0; y--)
-				{
-					for (int x = 0; x < width; x++)
-						Array.Copy(rgba, (y * width + x) * 4, row, 1 + x * bpp, bpp);
+				byte[] row = new byte[1 + width * 3];
+				for (int y = 0; y < height; y++)
 					z.Write(row, 0, row.Length);
-				}
 			}
 			MemoryStream png = new MemoryStream();
 			png.Write(signature, 0, 8);
@@ -87,7 +67,7 @@ namespace UnityEngine
 			WriteBE(ihdr, 0, (uint)width);
 			WriteBE(ihdr, 4, (uint)height);
 			ihdr[8] = 8;
-			ihdr[9] = (byte)(alpha ? 6 : 2);
+			ihdr[9] = 2;
 			Chunk(png, "IHDR", ihdr);
 			Chunk(png, "IDAT", raw.ToArray());
 			Chunk(png, "IEND", new byte[0]);
@@ -157,7 +137,6 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			tex.name = Path.GetFileNameWithoutExtension(file);
 			return tex;
 		}
 	}

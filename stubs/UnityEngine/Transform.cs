@@ -1,10 +1,9 @@
 // Stand-in of the Unity engine, written for this project's calls: Transform (hierarchy and position, rotation, scale).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 lp;
 		internal Quaternion lr = Quaternion.identity;
@@ -18,7 +17,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return lr; } set { lr = value; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
 		public int childCount { get { return children.Count; } }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		// World = the parents' translation, rotation and scale applied in turn.
 		public Vector3 position

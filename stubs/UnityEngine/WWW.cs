@@ -13,6 +13,7 @@ namespace UnityEngine
 		static string client_proxy;
 
 		volatile bool done;
+		byte[] bytes;
 
 		// Honours the http_proxy variable as it is at each request (the time server stand-in is reached that way).
 		static HttpClient Client
@@ -24,7 +25,6 @@ namespace UnityEngine
 				{
 					client_proxy = proxy;
 					HttpClientHandler handler = new HttpClientHandler();
-					handler.UseProxy = true;
 					if (!string.IsNullOrEmpty(proxy))
 						handler.Proxy = new WebProxy(proxy, true);
 					client = new HttpClient(handler);
@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			HttpClient c = Client;
 			Task.Run(async () =>
 			{
@@ -57,10 +56,8 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public string error { get; private set; }
-		public byte[] bytes { get; private set; }
 		public string text { get { return bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
 
 		// A PNG gives its size (pixels stay blank); anything else gives the 8x8 texture Unity shows for a bad image.
