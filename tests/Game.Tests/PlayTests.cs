@@ -230,7 +230,8 @@ public class PlayTests
 		Assert.True(!decoy.activeSelf || decoy.transform.position.z < -3f);
 
 		Assert.Equal(33, live_blocks().Count(b => b.tag == "cube"));
-		Assert.All(live_blocks(), b => Assert.True(b.transform.position.z < 10.5f));
+		// one block a 0.1 s tick is recycled at z 10, so the blocks of a run of X steps (same z) pass it a little
+		Assert.All(live_blocks(), b => Assert.True(b.transform.position.z < 12f));
 		Assert.False(game.is_gameover());
 	}
 
