@@ -3,21 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The daily reward's prefs over PlayerPrefs, stored under "secure_" + key.
 /// </summary>
-public class SecurePrefs
+public class SecurePrefs : CSingleton<SecurePrefs>
 {
 	private const string KEY_PREFIX = "secure_";
-
-	private static SecurePrefs instance;
-
-	public static SecurePrefs Instance
-	{
-		get
-		{
-			if (instance == null)
-				instance = new SecurePrefs();
-			return instance;
-		}
-	}
 
 	public string GetString(string key, string defaultValue)
 	{
