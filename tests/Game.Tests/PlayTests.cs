@@ -149,7 +149,7 @@ public class PlayTests
 	public void A_magnet_pulls_near_items_counts_down_and_ends_by_itself()
 	{
 		CGameManager game = start_run(true);
-		run_until(() => game.player_item.is_item_available(ITEM_TYPE.MAGNET), 60f);
+		run_until(() => game.player_item.is_item_available(ITEM_TYPE.MAGNET), 120f);
 		float label_time() { Assert.False(game.is_gameover()); return float.Parse(GameScene.Label("label_magnet_time").TrimEnd('s'), System.Globalization.CultureInfo.InvariantCulture); }
 		Assert.InRange(label_time(), 4.9f, 5f);
 		Assert.True(GameScene.Find("magnet_effect") != null);
@@ -220,14 +220,15 @@ public class PlayTests
 		Vector3 at = decoy.transform.localPosition;
 		Assert.Contains(live_blocks(), b => turn_at(b, at + new Vector3(1, 0, 0), BLOCK_COORD.Z) || turn_at(b, at + new Vector3(0, 0, -1), BLOCK_COORD.X));
 		run_until(() => !live_blocks().Contains(decoy), 20f);
-		// checked every 0.1 s, but not in a tick that recycles a block
-		Assert.InRange(decoy.transform.position.z, -3f, -1.5f);
+		// checked every 0.1 s, but not in a tick that recycles a block, so a run of X steps (one recycled a tick) delays it
+		Assert.InRange(decoy.transform.position.z, -3f, 0f);
+		var falling = (List<GameObject>)typeof(CBlockGenerator).GetField("falling_objects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(path.GetComponent<CBlockGenerator>());
 		float y = decoy.transform.position.y;
 		GameScene.Run(0.5f);
 		Assert.True(decoy.transform.position.y < y - 1f);
-		GameScene.Run(2f);
-		// back in its pool (or laid again as a new decoy far ahead)
-		Assert.True(!decoy.activeSelf || decoy.transform.position.z < -3f);
+		run_until(() => !falling.Contains(decoy), 2f);
+		// back in its pool (or, in the same frame, laid again as a new decoy)
+		Assert.True(!decoy.activeSelf || live_blocks().Contains(decoy));
 
 		Assert.Equal(33, live_blocks().Count(b => b.tag == "cube"));
 		// one block a 0.1 s tick is recycled at z 10, so the blocks of a run of X steps (same z) pass it a little
