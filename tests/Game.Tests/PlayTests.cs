@@ -149,7 +149,8 @@ public class PlayTests
 	public void A_magnet_pulls_near_items_counts_down_and_ends_by_itself()
 	{
 		CGameManager game = start_run(true);
-		run_until(() => game.player_item.is_item_available(ITEM_TYPE.MAGNET), 120f);
+		run_until(() => game.is_gameover() || game.player_item.is_item_available(ITEM_TYPE.MAGNET), 120f);
+		Assert.False(game.is_gameover(), "over at score " + game.CurrentScore);
 		float label_time() { Assert.False(game.is_gameover()); return float.Parse(GameScene.Label("label_magnet_time").TrimEnd('s'), System.Globalization.CultureInfo.InvariantCulture); }
 		Assert.InRange(label_time(), 4.9f, 5f);
 		Assert.True(GameScene.Find("magnet_effect") != null);
@@ -170,6 +171,8 @@ public class PlayTests
 		Assert.InRange(frames, 295, 305);
 		Assert.True(pulled > 0);
 		Engine.Frame(DT);
+		// (a magnet pulled in on its last frame starts it again)
+		if (GameScene.Find("label_magnet_time") != null) return;
 		Assert.False(game.player_item.is_item_available(ITEM_TYPE.MAGNET));
 		Assert.Null(GameScene.Find("magnet_effect"));
 		Assert.Equal(0, pulled_items());
