@@ -27,7 +27,7 @@ public class CPauseUI : MonoBehaviour
     {
         Debug.Log("OnEnable");
 
-        // Effect sound is muted while paused, and OnDisable sets it back to full volume.
+        // Effect sound is muted while paused, and OnDisable sets it back as the sound setting says.
         CSoundUtility.set_effect_volume(0.0f);
 
         if( icon_pause != null )
@@ -52,7 +52,7 @@ public class CPauseUI : MonoBehaviour
 
     void OnDisable()
     {
-        CSoundUtility.set_effect_volume(1.0f);
+        CSoundUtility.set_effect_volume(CSingleton<CUserManager>.Instance.owner.is_sound_on() ? 1.0f : 0.0f);
     
         Debug.Log("Ondisable");
         Time.timeScale = 1.0f;

@@ -344,8 +344,9 @@ public class CUIShop : MonoBehaviour
 		update_tab_list(false);
 
 		// Both the toggle turning off and the one turning on raise this event; the click sound
-		// plays only for the one turning on.
-		if( UIToggle.current.value == false )
+		// plays only for the one turning on. A costume click calls this outside a toggle event
+		// (no current toggle) and only refreshes.
+		if( UIToggle.current == null || UIToggle.current.value == false )
 		{
 			return;
 		}

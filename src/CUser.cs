@@ -167,7 +167,6 @@ public class CUser
         table.Add(key_ad, this.ad_removed_flag);
 		table.Add(key_shadow, this.shadow_flag);
 		table.Add(key_sound, this.sound_flag);
-		// Playcount is written here but load_version_1 never reads it back.
 		table.Add(key_playcount, this.playcount);
 		table.Add(key_language, this.language);
         
@@ -277,6 +276,11 @@ public class CUser
         {
             this.sound_flag = int.Parse(data[this.key_sound].ToString());
         }
+		
+		if (data[this.key_playcount] != null)
+		{
+			this.playcount = int.Parse(data[this.key_playcount].ToString());
+		}
 		
 		if (data[this.key_language] != null)
 		{

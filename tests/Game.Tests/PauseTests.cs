@@ -21,12 +21,13 @@ public class PauseTests
 	// Main menu → play → tap to play. The first game runs the tutorial unless it is stored as cleared.
 	// The menu's editor thread (an ad closed 2 real seconds in: sound back on) lands first, as it does
 	// before a user plays.
-	static CGameManager start_run(bool tutorial_cleared, bool keep_folder = false)
+	static CGameManager start_run(bool tutorial_cleared, bool keep_folder = false, bool sound_off = false)
 	{
 		CGameManager game = load(keep_folder);
 		Thread.Sleep(Math.Max(0, 2100 - (int)since_load.ElapsedMilliseconds));
 		Engine.Frame(DT);
 		if (tutorial_cleared) CSingleton<DRADAFEN_Prefs>.Instance.SetString("tutorial", "clear");
+		if (sound_off) GameScene.Click("button_sound");
 		GameScene.Click("button_play");
 		GameScene.Run(0.5f);
 		GameScene.Click("button_taptoplay");
@@ -100,7 +101,7 @@ public class PauseTests
 	[Fact]
 	public void App_pause_opens_the_same_popup_resume_leaves_it_up_and_after_game_over_neither_pause_nor_back_opens_it()
 	{
-		CGameManager game = start_run(true);
+		CGameManager game = start_run(true, sound_off: true);
 		GameScene.Run(0.1f);
 		GameScene.Key(KeyCode.P);
 		Assert.True(shown(UISTATE.POPUP_PAUSE));
@@ -111,6 +112,8 @@ public class PauseTests
 		back();
 		Assert.False(shown(UISTATE.POPUP_PAUSE));
 		Assert.Equal(1f, Time.timeScale);
+		// sound was switched off on the menu, so effects stay silent after the resume
+		Assert.Equal(0f, fx_volume());
 
 		run_until(() => game.is_gameover(), 10f);
 		GameScene.Key(KeyCode.P);

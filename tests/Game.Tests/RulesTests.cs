@@ -35,6 +35,8 @@ public class RulesTests : IDisposable
 		saved.set_shadow_on_off(false);
 		saved.set_sound_on_off(false);
 		saved.set_language(GAME_LANGUAGE.JA);
+		saved.increase_playcount();
+		saved.increase_playcount();
 
 		CUser loaded = new CUser();
 		loaded.characters.Add(7);
@@ -46,6 +48,7 @@ public class RulesTests : IDisposable
 		Assert.Equal(0, loaded.shadow_flag);
 		Assert.False(loaded.is_sound_on());
 		Assert.Equal((int)GAME_LANGUAGE.JA, loaded.language);
+		Assert.Equal(2, loaded.playcount);
 	}
 
 	[Fact]

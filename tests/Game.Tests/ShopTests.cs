@@ -76,7 +76,14 @@ public class ShopTests
 		CGameManager gm = open_shop(35);
 
 		Assert.Equal("Shop_BuyOn", sprite("purchase_button", 0));
-		click_item(1);
+		TextWriter stderr = Console.Error;
+		StringWriter errors = new StringWriter();
+		Console.SetError(errors);
+		try { click_item(1); }
+		finally { Console.SetError(stderr); }
+
+		// the click's tab refresh runs outside a toggle event without an exception
+		Assert.Equal("", errors.ToString());
 
 		Assert.Equal(5, gm.CurrentCarrot);
 		Assert.Equal("5", GameScene.Label("amount_carrot"));
