@@ -26,10 +26,8 @@ public static class CSceneStart
 
 		// 2D UI: its camera and the anchor that holds every screen
 		GameObject ui_root = new GameObject("UI_2D");
-		ui_root.AddComponent<UIPanel>();
 		GameObject ui_camera = add_child(ui_root, "Camera");
 		ui_camera.AddComponent<Camera>();
-		ui_camera.AddComponent<UICamera>();
 		GameObject anchor_center = add_child(ui_root, "Anchor_center");
 		anchor_center.AddComponent<UIAnchor>();
 

@@ -29,11 +29,7 @@ public class DailyRewardPopup : MonoBehaviour
 				days[i].set_daily_reward(i == target_index, i < target_index, infos[i].reward_sprite_name, infos[i].reward_amount, i + 1);
 		}
 
-		// Without a check mark to animate, the confirm button shows at once.
-		if (target_index < days.Length && days[target_index].sprite_check != null)
-			days[target_index].show_receive_reward_animation();
-		else
-			set_confirm_button(true);
+		days[target_index].show_receive_reward_animation();
 	}
 
 	public void set_confirm_button(bool flag)

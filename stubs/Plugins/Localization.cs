@@ -8,7 +8,6 @@ public static class Localization
 {
 	static Dictionary<string, string[]> table;
 	static List<string> languages;
-	static string current;
 	static int column;
 
 	// Plain cells: no quotes or commas in the table.
@@ -26,22 +25,16 @@ public static class Localization
 			string[] cells = line.Split(',');
 			table[cells[0]] = cells.Skip(1).ToArray();
 		}
-		current = PlayerPrefs.HasKey("Language") ? PlayerPrefs.GetString("Language") : languages[0];
-		column = languages.IndexOf(current);
+		column = languages.IndexOf(PlayerPrefs.HasKey("Language") ? PlayerPrefs.GetString("Language") : languages[0]);
 	}
 
 	// Setting it switches the texts, sends OnLocalize to every active object that has a handler, and keeps the choice for the next start.
 	public static string language
 	{
-		get
-		{
-			Load();
-			return current;
-		}
 		set
 		{
 			Load();
-			column = languages.IndexOf(current = value);
+			column = languages.IndexOf(value);
 			PlayerPrefs.SetString("Language", value);
 			List<GameObject> receivers = new List<GameObject>();
 			foreach (GameObject root in new List<GameObject>(Engine.SceneObjects))

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopRight, Left, Center, Right, BottomRight }
 
 	public Pivot pivot = Pivot.Center;
 

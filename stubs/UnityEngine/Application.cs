@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine, written for this project's calls: Application, PlayerPrefs (one file in the persistent folder) and the attributes.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -45,41 +44,34 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, string[]> data;
+		static Dictionary<string, string> data;
 
 		static string File { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
-		static Dictionary<string, string[]> Data { get { return data ?? (data = Read()); } }
+		static Dictionary<string, string> Data { get { return data ?? (data = Read()); } }
 
 		internal static void Reload() { data = Read(); }
 
-		static Dictionary<string, string[]> Read()
+		static Dictionary<string, string> Read()
 		{
 			try
 			{
-				return JsonSerializer.Deserialize<Dictionary<string, string[]>>(System.IO.File.ReadAllText(File));
+				return JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(File));
 			}
 			catch (Exception)
 			{
-				return new Dictionary<string, string[]>();
+				return new Dictionary<string, string>();
 			}
-		}
-
-		static void Set(string key, string type, string value)
-		{
-			Data[key] = new[] { type, value };
-			Save();
-		}
-
-		static string Get(string key, string type)
-		{
-			return Data.TryGetValue(key, out string[] v) && v[0] == type ? v[1] : null;
 		}
 
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
-		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
-		public static int GetInt(string key) { string v = Get(key, "i"); return v == null ? 0 : int.Parse(v, CultureInfo.InvariantCulture); }
+		public static string GetString(string key, string defaultValue) { return Data.TryGetValue(key, out string v) ? v : defaultValue; }
+
+		public static void SetString(string key, string value)
+		{
+			Data[key] = value ?? "";
+			Save();
+		}
 
 		public static void DeleteKey(string key)
 		{

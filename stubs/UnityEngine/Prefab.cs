@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine, written for this project's calls: the loader of the stand-in's own prefab text files.
 //
 // Format of Resources/**/*.prefab, one line per object:
-//   name Component Component(field=value;field=value) @tag=wall @layer=8 @active=false @position=x,y,z @rotation=x,y,z @scale=x,y,z
+//   name Component Component(field=value;field=value) @tag=wall @active=false @position=x,y,z
 // - Two more spaces of indentation than the line above make the object a child of it; the first
 //   object is the root (one root per file). A line starting with # is a comment.
 // - Components are found by simple type name in the loaded assemblies.
@@ -9,9 +9,8 @@
 //   numbers, true/false, enum members by name, text ("quoted" when it holds spaces, ';' or ')'),
 //   x,y[,z[,w]] for Vector2/Vector3/Color/Rect (any struct with a constructor of that many
 //   floats), a|b|c for arrays, the name of an object of the same prefab for a
-//   GameObject field or a component field (that object's component of the field's type),
-//   res:path for a Resources asset.
-// - @position, @rotation (Euler degrees) and @scale are local.
+//   GameObject field or a component field (that object's component of the field's type).
+// - @position is local.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,11 +60,8 @@ namespace UnityEngine
 						switch (tk.Substring(1, eq - 1))
 						{
 							case "tag": g.tag = v; break;
-							case "layer": g.layer = int.Parse(v, CultureInfo.InvariantCulture); break;
 							case "active": g.self = bool.Parse(v); break;
 							case "position": g.transform.lp = (Vector3)Value(typeof(Vector3), v, byName); break;
-							case "rotation": g.transform.lr = Quaternion.Euler((Vector3)Value(typeof(Vector3), v, byName)); break;
-							case "scale": g.transform.ls = (Vector3)Value(typeof(Vector3), v, byName); break;
 							default: throw Error(file, n, tk);
 						}
 						continue;
@@ -154,7 +150,6 @@ namespace UnityEngine
 		static object Value(Type type, string v, Dictionary<string, GameObject> byName)
 		{
 			if (type == typeof(string)) return Unquote(v);
-			if (v.StartsWith("res:")) return Resources.Load(v.Substring(4), type) ?? throw new FileNotFoundException("no asset " + v);
 			if (type.IsEnum) return Enum.Parse(type, v, true);
 			if (type.IsPrimitive) return Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
 			if (type.IsArray)

@@ -1,3 +1,4 @@
+// Stand-in of the Android social sharing plugin, written for this project's calls: each call is only logged.
 using UnityEngine;
 
 /// <summary>
