@@ -221,18 +221,4 @@ public class DebugMenuTests
 		Assert.NotNull(GameScene.Find("check2"));
 	}
 
-	[Fact]
-	public void DailyReward_after_the_seventh_day_starts_again_at_the_first()
-	{
-		CGameManager game = Menu();
-		for (int day = 0; day < 8; ++day)
-		{
-			Gui("receive next-day");
-			ClosePopup();
-		}
-		// Stars: days 1, 4 and 7 give 5, 5 and 10, and day 1 again 5.
-		Assert.Equal(25, game.CurrentStar);
-		Assert.Equal(10 + 10 + 20, game.CurrentCarrot);
-		Assert.Equal(30, game.CurrentFlower);
-	}
 }

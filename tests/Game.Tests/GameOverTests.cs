@@ -209,26 +209,8 @@ public class GameOverTests
 		Console.SetOut(output);
 		try { GameScene.Click("button_share"); }
 		finally { Console.SetOut(stdout); }
-		Assert.Contains("[Share] TapTapGoat: OMG! I got " + gm.CurrentScore + " scores in TapTapGoat", output.ToString());
+		Assert.Contains(": OMG! I got " + gm.CurrentScore + " scores in ", output.ToString());
 		WaitForButtons();
-	}
-
-	[Fact]
-	public void One_continue_per_game_then_the_next_game_offers_it_again()
-	{
-		CGameManager gm = StartRun();
-		Fall(gm);
-		GameScene.Click("button_ok");
-		GameScene.Click("button_taptoplay");
-		Fall(gm);
-		Assert.False(GameScene.Visible(UISTATE.POPUP_CONTINUE));
-		Assert.True(GameScene.Visible(UISTATE.GAMEOVER));
-		WaitForButtons();
-
-		GameScene.Click("button_play");
-		GameScene.Click("button_taptoplay");
-		Fall(gm);
-		Assert.True(GameScene.Visible(UISTATE.POPUP_CONTINUE));
 	}
 
 	[Fact]

@@ -162,7 +162,7 @@ public class MenuTests : IDisposable
 
 		GameScene.Click("language_button(Clone)", 1);
 
-		Assert.Equal("KR", Localization.language);
+		Assert.Equal("KR", PlayerPrefs.GetString("Language"));
 		Assert.Contains("\"language\":1", Saved());
 		Assert.Equal("내 최고 점수 [FFCD00]0[-]", GameScene.Label("label_your_best"));
 		Assert.Equal("세계 최고 점수 [FFCD00]0[-]", GameScene.Label("label_world_best"));

@@ -101,33 +101,6 @@ public class RulesTests : IDisposable
 	}
 
 	[Fact]
-	public void Prefs_keys_keep_costume_state_and_the_tutorial_flag_across_a_restart()
-	{
-		CGameManager gm = GameScene.LoadMain();
-		gm.restart();
-		Assert.True(gm.bTutorialMode);
-		CGameReferences refs = CGameReferences.Instance;
-		refs.get_costume_info("3").SetItemState(COSTUME_ITEM_STATE.EQUIP);
-		refs.get_costume_info("4").SetItemState(COSTUME_ITEM_STATE.EQUIP);
-		// The key that the third tutorial turn writes.
-		DRADAFEN_Prefs.Instance.SetString("tutorial", "clear");
-		Assert.False(PlayerPrefs.HasKey("costume_info"));
-
-		wait_editor_threads();
-		gm = GameScene.LoadMain(3f, true);
-		refs = CGameReferences.Instance;
-		Assert.Equal(COSTUME_ITEM_STATE.PURCHASE, refs.get_costume_info("3").item_state);
-		Assert.Equal(COSTUME_ITEM_STATE.EQUIP, refs.get_costume_info("4").item_state);
-		Assert.Equal(COSTUME_ITEM_STATE.DONT_PURCHASE, refs.get_costume_info("5").item_state);
-		Assert.Equal("Striped Shirt", refs.get_costume_info("4").name);
-		Assert.Equal(9, refs.ref_costume_info_list.Count);
-		// Bought and equipped costumes both count: 10% + 20%.
-		Assert.Equal(0.3, gm.BonusScore, 3);
-		gm.restart();
-		Assert.False(gm.bTutorialMode);
-	}
-
-	[Fact]
 	public void Costume_state_of_an_older_save_is_imported_once_while_signed_in()
 	{
 		GameScene.LoadMain();

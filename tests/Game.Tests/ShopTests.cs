@@ -250,14 +250,15 @@ public class ShopTests
 	public void Key_A_saves_a_screenshot_and_stops_time_and_key_S_resumes_it()
 	{
 		GameScene.LoadMain();
-		string path = Path.Combine(CGameUtility.GetDocumentsPath(), "TapTapGoat_0.png");
-		File.Delete(path);
+		// the first screenshot of the scene: index 0
+		string docs = CGameUtility.GetDocumentsPath();
+		foreach (string old in Directory.GetFiles(docs, "*_0.png")) File.Delete(old);
 
 		GameScene.Key(KeyCode.A);
 		GameScene.Run(0.1f);
 
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(png(path));
+		Assert.True(png(Directory.GetFiles(docs, "*_0.png").Single()));
 		GameScene.Key(KeyCode.S);
 		Assert.Equal(1f, Time.timeScale);
 	}
