@@ -21,9 +21,9 @@ public class CColorAnimation : MonoBehaviour
 	
 	private IEnumerator render()
 	{
-		// Without _Color the shared material is changed, which affects every renderer using that
-		// material.
-		if (transform.gameObject.GetComponent<Renderer>().material.HasProperty("_Color"))
+		// Without _TintColor the main colour is set through sharedMaterial, which is this renderer's
+		// own copy once material has been read above.
+		if (transform.gameObject.GetComponent<Renderer>().material.HasProperty("_TintColor"))
 		{
 			use_tintcolor = true;
 		}
@@ -72,9 +72,9 @@ public class CColorAnimation : MonoBehaviour
 	{
 		if (use_tintcolor)
 		{
-			Color c = transform.gameObject.GetComponent<Renderer>().material.GetColor("_Color");
+			Color c = transform.gameObject.GetComponent<Renderer>().material.GetColor("_TintColor");
 			c = val;
-			transform.gameObject.GetComponent<Renderer>().material.SetColor("_Color", c);
+			transform.gameObject.GetComponent<Renderer>().material.SetColor("_TintColor", c);
 		}
 		else
 		{
