@@ -60,6 +60,12 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public string text { get { return bytes != null ? Encoding.UTF8.GetString(bytes) : ""; } }
 
+		// Lets the downloaded bytes go.
+		public void Dispose()
+		{
+			bytes = null;
+		}
+
 		// A PNG gives its size (pixels stay blank); anything else gives the 8x8 texture Unity shows for a bad image.
 		public void LoadImageIntoTexture(Texture2D texture)
 		{
