@@ -76,6 +76,7 @@ public class CUIManager : MonoBehaviour
         gui_camera = ui_root.GetComponentInChildren<Camera>();
 
         exclusive_uistates = new Dictionary<UISTATE, List<UISTATE>>();
+        ignore_open_list = new Dictionary<UISTATE, List<UISTATE>>();
         
         initialize_gui_objects();
 
@@ -306,8 +307,8 @@ public class CUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reports whether any screen in the ignore list for current_state is active. The list is never
-    /// assigned here, so this throws NullReferenceException unless it has been set.
+    /// Reports whether any screen in the ignore list for current_state is active. A state with no
+    /// list gives false.
     /// </summary>
     public bool is_ignore_list_activated(UISTATE current_state) {
         if ( !ignore_open_list.ContainsKey(current_state) ) return false;
@@ -566,6 +567,7 @@ public class CUIManager : MonoBehaviour
 
             // LoadImageIntoTexture resizes the 1x1 placeholder texture to the downloaded image.
             www.LoadImageIntoTexture(texture);
+            www.Dispose();
 
             NGUITools.SetActive(target_ui.gameObject, true);
 
