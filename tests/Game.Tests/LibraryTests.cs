@@ -165,6 +165,7 @@ public class LibraryTests
 		ui.set_visible(UISTATE.POPUP_SELECT_LANGUAGE, true);
 		ui.close_all_popups();
 		Assert.False(GameScene.Visible(UISTATE.POPUP_SELECT_LANGUAGE));
+		Assert.False(ui.is_ignore_list_activated(UISTATE.SHOP));
 		Assert.Same(menu, ui.find("main_title"));
 		Assert.Same(menu, ui.find_child("Anchor_center", "main_title"));
 		ui.set_visible_all(false);
@@ -277,6 +278,12 @@ public class LibraryTests
 		Assert.Equal(0.5f, r.material.color.g, 1);
 		GameScene.Run(1f);
 		Assert.Equal(new Color(1, 0, 0, 1), r.material.color);
+		// A particle material shows its tint colour, not the main one.
+		g.SetActive(false);
+		r.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+		g.SetActive(true);
+		GameScene.Run(0.5f);
+		Assert.Equal(0.5f, r.material.GetColor("_TintColor").a, 1);
 	}
 
 	[Fact]
