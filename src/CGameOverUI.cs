@@ -65,11 +65,7 @@ public class CGameOverUI : MonoBehaviour
         Messenger.AddListener("ScoreUpdate", UpdateScore);
     }
 
-    /// <summary>
-    /// Unity does not call a method named Destroy on its own, so this removal only runs if
-    /// something calls it directly.
-    /// </summary>
-    void Destroy()
+    void OnDestroy()
     {
         Messenger.RemoveListener("ScoreUpdate", UpdateScore);
     }

@@ -36,9 +36,10 @@ public class CMainMenuUI : MonoBehaviour
         this.initialize_once_after_app_launched();
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         Messenger.RemoveListener("ScoreUpdate", UpdateScore);
+        GooglePlayConnection.ActionConnectionStateChanged -= google_play_connection_state_changed;
     }
 
     private void UpdateScore()
