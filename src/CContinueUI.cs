@@ -139,9 +139,8 @@ public class CContinueUI : MonoBehaviour
             if (this.bonus_type == ITEM_TYPE.STAR)
             {
                 float type_offset2 = 0f;
-                // Weights add up to 100; the max of 101 gives float values just above 100, which
-                // miss every slot and leave index 0, one star.
-                float type_max2 = 1f;
+                // Weights add up to 100, so the roll spans 0..100 and every value lands in a slot.
+                float type_max2 = 0f;
                 int target_star_type = 0;
                 // Must have one entry per weight in bonus_star_type_rate.
                 int[] target_star_amount = new int[] { 1, 2, 3, 4, 5, 10 };
