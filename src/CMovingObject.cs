@@ -37,9 +37,9 @@ public class CMovingObject : MonoBehaviour
             Vector3 direction = target - begin_position;
             direction.Normalize();
             float begin_time = Time.time;
-            // Uses <=, and position is set to target after the loop, so the object always ends
-            // exactly on target. A duration of 0 jumps straight there.
-            while (Time.time - begin_time <= duration)
+            // Position is set to target after the loop, so the object always ends exactly on
+            // target. A duration of 0 skips the loop and jumps straight there.
+            while (Time.time - begin_time < duration)
             {
                 transform.position = Vector3.Lerp(begin_position, target, (Time.time - begin_time) / duration);
                 yield return 0;

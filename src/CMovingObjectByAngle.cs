@@ -38,7 +38,7 @@ public class CMovingObjectByAngle : MonoBehaviour {
             float begin_time = Time.time;
             // Like the loop above, the final assignment after it places the object exactly on
             // target even when the last frame overshoots.
-            while (Time.time - begin_time <= duration)
+            while (Time.time - begin_time < duration)
             {
                 transform.position = Vector3.Lerp(begin_position, target, (Time.time - begin_time) / duration);
                 yield return 0;
