@@ -61,12 +61,12 @@ public class CAdManager : CSingletonMonobehaviour<CAdManager>
 		UM_AdManager.StartInterstitialAd();
 		// If no interstitial opens within 5 seconds, the closed path runs anyway so the next ad
 		// still gets loaded.
-		StartCoroutine(timeout_interstitial());
+		StartCoroutine("timeout_interstitial");
 	}
 
 	public void start_interstitial_timeout()
 	{
-		StartCoroutine(timeout_interstitial());
+		StartCoroutine("timeout_interstitial");
 	}
 			
 	public void load_interstitial()
@@ -82,7 +82,7 @@ public class CAdManager : CSingletonMonobehaviour<CAdManager>
 	void on_interstitial_opened()
 	{
 		// Stop timeout coroutine
-		StopAllCoroutines();
+		StopCoroutine("timeout_interstitial");
 	}
 
 	void on_interstitial_closed()

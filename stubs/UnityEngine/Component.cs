@@ -41,6 +41,11 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine); }
 
+		// By name: the behaviour's method of that name without arguments; StopCoroutine(name) stops every one started so.
+		public Coroutine StartCoroutine(string methodName) { return Engine.StartRoutine(this, methodName); }
+
+		public void StopCoroutine(string methodName) { Engine.StopRoutines(this, methodName); }
+
 		public void StopAllCoroutines() { Engine.StopRoutines(this); }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Time.time + time)); }
@@ -49,6 +54,7 @@ namespace UnityEngine
 	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
+		internal string name;
 		internal IEnumerator it;
 		internal object wait;
 		internal float until;

@@ -360,9 +360,22 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopRoutines(MonoBehaviour mb)
+		internal static Coroutine StartRoutine(MonoBehaviour mb, string name)
 		{
-			foreach (Coroutine c in routines) if (c.owner == (object)mb) c.done = true;
+			foreach (var (m, ps) in Methods(mb.GetType(), name))
+				if (ps.Length == 0)
+				{
+					Coroutine c = StartRoutine(mb, (IEnumerator)m.Invoke(mb, null));
+					if (c != null) c.name = name;
+					return c;
+				}
+			Debug.LogError("Coroutine '" + name + "' couldn't be started!");
+			return null;
+		}
+
+		internal static void StopRoutines(MonoBehaviour mb, string name = null)
+		{
+			foreach (Coroutine c in routines) if (c.owner == (object)mb && (name == null || c.name == name)) c.done = true;
 		}
 
 		static void Step(Coroutine c)
