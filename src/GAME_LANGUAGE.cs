@@ -1,5 +1,5 @@
 /// <summary>
-/// Stored as an int in CUser.language; the order of the language list in CLanguageButton.2.cs.
+/// Stored as an int in CUser.language; the order of the language list in CUILanguage.cs.
 /// </summary>
 public enum GAME_LANGUAGE
 {
