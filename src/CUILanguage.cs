@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-[SerializeField]
+[System.Serializable]
 public struct LanguageInfo
 {
 	public int index;
