@@ -87,7 +87,7 @@ public class CAndroidGameExitManager : CSingletonMonobehaviour<CAndroidGameExitM
 						
 						// has_created is checked first so get_object is only called for UIs that
 						// exist.
-						GameObject o = CUIManager.get_uimanager().get_object( ui ) as GameObject;
+						GameObject o = CUIManager.get_uimanager().get_object( ui );
 						if( o.activeSelf == true )
 						{
 							o.SendMessage( CUIManager.CANCEL_METHOD_NAME );
@@ -104,7 +104,7 @@ public class CAndroidGameExitManager : CSingletonMonobehaviour<CAndroidGameExitM
 						if( CUIManager.get_uimanager().has_created( ui ) == false )
 							continue;
 						
-						GameObject o = CUIManager.get_uimanager().get_object( ui ) as GameObject;
+						GameObject o = CUIManager.get_uimanager().get_object( ui );
 						if( o.activeSelf == true )
 						{
 							show_exit_ui();

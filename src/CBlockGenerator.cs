@@ -335,7 +335,7 @@ public class CBlockGenerator : MonoBehaviour {
 		
         short block_index = block.block_index;
 
-        block_pool[(short)block_index].push(obj);
+        block_pool[block_index].push(obj);
         obj.SetActive(false);
 
 		// The block's item goes back to the item generator together with the block.

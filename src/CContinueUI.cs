@@ -130,7 +130,7 @@ public class CContinueUI : MonoBehaviour
                 if (rand <= type_min)
                 {
                     // The index must match the ITEM_TYPE order CARROT, FLOWER, STAR.
-                    this.bonus_type = (ITEM_TYPE)((byte)i);
+                    this.bonus_type = (ITEM_TYPE)i;
                     break;
                 }
             }

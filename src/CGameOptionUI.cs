@@ -19,7 +19,7 @@ public class CGameOptionUI : MonoBehaviour
 
         CGameUtility.add_button_event( CGameUtility.find_in( gameObject, "button_close" ), gameObject, "on_close" );
 
-		GameObject login_object = CGameUtility.find_in( gameObject, "button_login" ) as GameObject;
+		GameObject login_object = CGameUtility.find_in( gameObject, "button_login" );
 		// Cached here, but nothing in this class updates the label.
 		this.signin_label = CGameUtility.find_in( login_object, "Label" ).GetComponent<UILabel>();
 	}

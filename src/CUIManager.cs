@@ -90,7 +90,7 @@ public class CUIManager : MonoBehaviour
     public void enter_mainmenu() {
         get_uimanager().set_visible_all(false);
         get_uimanager().set_visible(UISTATE.MAIN_MENU, true);
-        (get_uimanager().get_object(UISTATE.MAIN_MENU) as GameObject).GetComponent<CMainMenuUI>().enter();
+        get_uimanager().get_object(UISTATE.MAIN_MENU).GetComponent<CMainMenuUI>().enter();
     }
 
     /// <summary>
@@ -399,8 +399,8 @@ public class CUIManager : MonoBehaviour
     /// both ways. For example, 1280x720 gives min(1.6, 1.5) = 1.5.
     /// </summary>
     public static void set_uiscale_by_device_resolution() {
-        float ratio_width = ( float )( Screen.width / POPULAR_DEVICE_SIZE_WIDTH );
-        float ratio_height = ( float )( Screen.height / POPULAR_DEVICE_SIZE_HEIGHT );
+        float ratio_width = Screen.width / POPULAR_DEVICE_SIZE_WIDTH;
+        float ratio_height = Screen.height / POPULAR_DEVICE_SIZE_HEIGHT;
 
         ui_scale_ratio = Mathf.Min(ratio_width, ratio_height);
 
