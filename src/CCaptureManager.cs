@@ -111,19 +111,19 @@ public class CCaptureManager : MonoBehaviour
 		// For 720x1280 the rate is 0.5625, giving a uv rect of about 0.889 by 0.5; for 1280x720 it
 		// is 0.5 by about 0.889.
 		float screen_rate = (float)width / (float)height;
-		float random_position = 0.5f;
-		float random_height = screen_rate * 0.5f;
+		float uv_width = 0.5f;
+		float uv_height = screen_rate * 0.5f;
 		if (screen_rate < 1)		// 照片动画时 横竖比较接近的话 使两头进行相差
 		{
-			random_position /= screen_rate;
-			random_height /= screen_rate;
+			uv_width /= screen_rate;
+			uv_height /= screen_rate;
 		}
 		
 		if (this.polaroid_picture != null)
 		{
 			this.polaroid_picture.gameObject.SetActive(true);
 			this.polaroid_picture.mainTexture = render_texture;
-			this.polaroid_picture.uvRect = new Rect(0, 0, random_position, random_height);
+			this.polaroid_picture.uvRect = new Rect(0, 0, uv_width, uv_height);
 		}
 		
 		// Reads from the first camera's target, which is the texture all cameras were given above.

@@ -26,23 +26,23 @@ public class CUICostumePurchased : MonoBehaviour
 	/// </summary>
 	public void set_item(string costume_id)
 	{
-		RefCostumeInfo @ref = CSingleton<CGameReferences>.Instance.get_costume_info(costume_id);
+		RefCostumeInfo ref_costume_data = CSingleton<CGameReferences>.Instance.get_costume_info(costume_id);
 		
-        if (@ref != null)
+        if (ref_costume_data != null)
         {
-			icon.spriteName = "Thumbnail_" + @ref.id;
+			icon.spriteName = "Thumbnail_" + ref_costume_data.id;
 			
 			string s = Localization.Get("shop_purchased");
 			// Name key is built as "costume_" + parts number + "_" + id, e.g. parts 2, id 15 gives
 			// "costume_2_15".
 			string sub = Localization.Get(
-				CSingleton<DRADAFEN_StringBuilder>.Instance.Append(true, "costume_", ((int)@ref.parts).ToString(), "_", @ref.id));
+				CSingleton<DRADAFEN_StringBuilder>.Instance.Append(true, "costume_", ((int)ref_costume_data.parts).ToString(), "_", ref_costume_data.id));
 			string msg1 = string.Format(s, sub);
 			
 			// Description key depends only on parts, e.g. "costume_2_desc"; skill_value fills its
 			// first placeholder.
 			string msg2 = string.Format(Localization.Get(
-				CSingleton<DRADAFEN_StringBuilder>.Instance.Append(true, "costume_", ((int)@ref.parts).ToString(), "_desc")), @ref.skill_value);
+				CSingleton<DRADAFEN_StringBuilder>.Instance.Append(true, "costume_", ((int)ref_costume_data.parts).ToString(), "_desc")), ref_costume_data.skill_value);
 			
 			// Joins the two lines with a period and a blank line between them.
 			message.text = string.Format("{0}.\n\n{1}", msg1, msg2);
