@@ -124,21 +124,20 @@ public class CMainMenuUI : MonoBehaviour
     /// </summary>
     void load_data()
     {        
-        string load_data = CSaveFileManager.Instance.load();
-        if( load_data == null || load_data.Length == 0 )
+        string saved_data = CSaveFileManager.Instance.load();
+        if( saved_data == null || saved_data.Length == 0 )
         {
             CUserManager.Instance.owner.init_data();
             CUserManager.Instance.owner.update_carrot( 10 );
             CSaveFileManager.Instance.save( CUserManager.Instance.owner.ToString() );
         }
 
-        load_data = CSaveFileManager.Instance.load();
-        if( load_data != null && load_data.Length > 0 )
+        saved_data = CSaveFileManager.Instance.load();
+        if( saved_data != null && saved_data.Length > 0 )
         {
-            CUserManager.Instance.owner.update_from_json_string( load_data );
+            CUserManager.Instance.owner.update_from_json_string( saved_data );
             
-            long saved_score  = 0;
-            saved_score = CUserManager.Instance.owner.best_score;
+            long saved_score = CUserManager.Instance.owner.best_score;
 
 			long google_score = 0; 
             if (SA_Singleton<UM_GameServiceManager>.Instance.IsConnected)

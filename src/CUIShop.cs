@@ -96,7 +96,7 @@ public class CUIShop : MonoBehaviour
 		CCostumeItem c_a = a.GetComponent<CCostumeItem>();
 		CCostumeItem c_b = b.GetComponent<CCostumeItem>();
 
-		// Ordinal-insensitive culture string compare, so "10" sorts before "9"; ids need
+		// Culture-sensitive string compare, so "10" sorts before "9"; ids need
 		// fixed-width digits to sort numerically.
 		return string.Compare( c_a.costumeInfo.id, c_b.costumeInfo.id );
 	}
@@ -186,19 +186,14 @@ public class CUIShop : MonoBehaviour
 		{
 			string resource_name = string.Format( "Export/ui_objects/{0}", "shop_player");
 			var rawObject = Resources.Load( resource_name );
-			var go = Instantiate( rawObject ) as GameObject;
-
-			shop_player_object = go;
+			shop_player_object = Instantiate( rawObject ) as GameObject;
 		}
 
 		shop_player_costume_script = shop_player_object.GetComponent<CPlayerCostume>();
 		if( shop_player_costume_script != null )
 		{
-			int count = 0;
 			foreach( KeyValuePair<string, RefCostumeInfo> pair in CSingleton<CGameReferences>.Instance.ref_costume_info_list )
 			{
-				count++;
-
 				RefCostumeInfo costume_info = pair.Value;
 
 				// Every equipped entry is applied, one per part, so the model matches the saved
@@ -264,7 +259,6 @@ public class CUIShop : MonoBehaviour
 	/// 전달 된 코스튬 파츠에 맞는 아이템들을 목록에 표시
 	public void load_item_info( COSTUME_PARTS_TYPE type, bool is_refresh=false )
 	{
-		int count = CSingleton<CGameReferences>.Instance.ref_costume_info_list.Count;
 		bool is_created = false;
 
 		// 해당 그리드에 그려진 아이템이 있는가
