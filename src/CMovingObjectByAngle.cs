@@ -36,7 +36,7 @@ public class CMovingObjectByAngle : MonoBehaviour {
         {
             transform.position = begin_position;
             float begin_time = Time.time;
-            // Like the loop above, the final assignment after it places the object exactly on
+            // The final assignment after the loop places the object exactly on
             // target even when the last frame overshoots.
             while (Time.time - begin_time < duration)
             {

@@ -37,9 +37,8 @@ public class CUILoading : MonoBehaviour
         if (slider_object != null)
         {
             current_loading_step = step;
-			// Divides by 5 because END is the fifth step, e.g. USERDATA (2) gives 0.4 and END
-			// gives 1.0.
-			slider_object.value = ((float) current_loading_step / 5.0f);
+			// Divides by END, the fifth step, e.g. USERDATA (2) gives 0.4 and END gives 1.0.
+			slider_object.value = ((float) current_loading_step / (float) LOADING_STEP.END);
 		}
 
         if (current_loading_step == LOADING_STEP.END)
