@@ -510,7 +510,6 @@ public void gameover(GAMEOVER_REASON gameover_reason)
 
             if (GUI.Button(new Rect(0, 100, 200, 50), string.Format("Tutorial: {0}", bTutorialMode)))
             {
-
                 CSingleton<DRADAFEN_Prefs>.Instance.SetString("tutorial", "none");
                 
                 bTutorialMode = true;
